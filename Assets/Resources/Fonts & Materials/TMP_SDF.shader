@@ -1,0 +1,1 @@
+Shader "TextMeshPro/Distance Field" { }
