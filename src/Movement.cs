@@ -100,7 +100,7 @@ public class Movement : MonoBehaviour
         if (State == "hurt" && !Attacking) Seq++;
     }
 
-    public bool Attacking { get { return attackStart >= 0f; } }
+    private bool Attacking { get { return attackStart >= 0f; } }
 
     /// <summary>Nothing typed, open or asked, and the player allowed to move.</summary>
     private static bool Free

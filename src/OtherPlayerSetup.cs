@@ -66,7 +66,11 @@ public class OtherPlayerSetup : MonoBehaviour
             nameTmp = label.GetComponent<TMP_Text>();
             if (nameTmp == null) nameText = label.GetComponent<Text>();
         }
-        // The local player's crate is drawn by Crate.Draw from Movement.
+    }
+
+    void Start()
+    {
+        // The local player's crate is drawn by Crate.Draw from Movement (added after this, maybe).
         local = GetComponent<Movement>() != null;
     }
 

@@ -104,10 +104,12 @@ public static class Host
             else if (button != null)
                 o.WriteLine(path + ": [" + LabelOf(go) + "] " + (button.interactable ? "[on]" : "[off]"));
             if (go.GetComponentInParent<InputField>() != null || go.GetComponentInParent<Button>() != null) continue;
-            foreach (var t in go.GetComponents<Text>()) if (t.enabled && !string.IsNullOrEmpty(t.text)) o.WriteLine(path + ": " + t.text);
-            foreach (var t in go.GetComponents<TMP_Text>()) if (t.enabled && !string.IsNullOrEmpty(t.text)) o.WriteLine(path + ": " + t.text);
+            foreach (var t in go.GetComponents<Text>()) if (t.enabled && !string.IsNullOrEmpty(t.text)) o.WriteLine(path + ": " + Lines(t.text));
+            foreach (var t in go.GetComponents<TMP_Text>()) if (t.enabled && !string.IsNullOrEmpty(t.text)) o.WriteLine(path + ": " + Lines(t.text));
         }
     }
+
+    static string Lines(string s) => s.Replace("\n", "\n    ");
 
     static string P(Vector3 v) => "(" + v.x.ToString("0.##", Inv) + ", " + v.y.ToString("0.##", Inv) + ")";
 
@@ -147,8 +149,8 @@ public static class Host
                 s += " | light " + (l.enabled ? "on" : "off") + " " + l.intensity.ToString("0.##", Inv) + " #" + ColorUtility.ToHtmlStringRGB(l.color);
             foreach (var a in go.GetComponents<AudioSource>())
                 s += " | sound " + (a.clip != null ? a.clip.name : "none") + (a.isPlaying ? " playing" : " stopped") + " volume " + a.volume.ToString("0.##", Inv);
-            foreach (var t in go.GetComponents<Text>()) if (t.text != "") s += " | text " + t.text;
-            foreach (var t in go.GetComponents<TMP_Text>()) if (t.text != "") s += " | text " + t.text;
+            foreach (var t in go.GetComponents<Text>()) if (t.text != "") s += " | text " + Lines(t.text);
+            foreach (var t in go.GetComponents<TMP_Text>()) if (t.text != "") s += " | text " + Lines(t.text);
             o.WriteLine(s);
         }
     }

@@ -35,7 +35,8 @@ public static class Program
         if (netVersion > 0) Globals.netVersion = netVersion;
         Engine.Boot(typeof(Globals).Assembly);
         Scenes.RegisterAll();
-        Engine.LoadFirstScene("Scenes/Reborn/Title");
+        Engine.LoadFirstScene(Scenes.Title);
+        Engine.Frame();   // the first frame: Start()s run, so the title shows before any command
 
         TextReader input = file != null ? new StreamReader(file) : Console.In;
         try

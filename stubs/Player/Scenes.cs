@@ -165,7 +165,6 @@ public static class Scenes
         p.AddComponent<SpriteFlash>();
         p.AddComponent<Footsteps>();
         p.AddComponent<ChatBubble>();
-        p.AddComponent<Reflection>();
         p.AddComponent<Death>();
         p.AddComponent<Movement>();
         return p;

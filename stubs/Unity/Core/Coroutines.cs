@@ -1,6 +1,5 @@
 // Part of the stand-in for the Unity engine: coroutines and the yield instructions
-// (WaitForSeconds, WaitForSecondsRealtime, WaitForFixedUpdate, WaitForEndOfFrame, WaitUntil,
-// WaitWhile, CustomYieldInstruction, AsyncOperation, Coroutine).
+// (WaitForSeconds, WaitForFixedUpdate, AsyncOperation, Coroutine).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,54 +15,20 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeD + time; }
-        public override bool keepWaiting => Time.realtimeD < until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     // Base of the asynchronous operations (web requests, scene loads): a coroutine waits until isDone.
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
         public virtual bool isDone => m_Done;
-        public virtual float progress => isDone ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { m_Done = true; completed?.Invoke(this); }
+        internal void Complete() => m_Done = true;
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator root;
         internal bool done;
-        internal string invokeName;
         internal Coroutines.Wait wait;
         internal int waitFrame;
         internal double waitUntil;
@@ -77,11 +42,9 @@ namespace UnityEngine
 
         static readonly List<Coroutine> running = new List<Coroutine>();
 
-        internal static void Clear() { foreach (var c in running) c.done = true; running.Clear(); }
-
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             running.Add(co);
             Step(co);
@@ -89,24 +52,10 @@ namespace UnityEngine
         }
 
         internal static void Stop(Coroutine co) { co.done = true; running.Remove(co); }
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running.Where(c => c.owner == (object)owner && c.root == routine).ToList()) Stop(co);
-        }
-        internal static void StopNamed(MonoBehaviour owner, string method)
-        {
-            foreach (var co in running.Where(c => c.owner == (object)owner && c.root.GetType().Name.Contains("<" + method + ">")).ToList()) Stop(co);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var co in running.Where(c => c.owner == (object)owner).ToList()) Stop(co);
         }
-        internal static void StopInvokes(MonoBehaviour owner, string name)
-        {
-            foreach (var co in running.Where(c => c.owner == (object)owner && c.invokeName != null && (name == null || c.invokeName == name)).ToList()) Stop(co);
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            running.Any(c => c.owner == (object)owner && c.invokeName != null && (name == null || c.invokeName == name));
 
         static bool Ready(Coroutine co, Wait phase)
         {
@@ -121,7 +70,6 @@ namespace UnityEngine
                     switch (co.waitOn)
                     {
                         case Coroutine other: return other.done;
-                        case CustomYieldInstruction cy: return !cy.keepWaiting;
                         case AsyncOperation ao: return ao.isDone;
                         default: return true;
                     }
@@ -164,9 +112,7 @@ namespace UnityEngine
                     case null: co.wait = Wait.Frame; return;
                     case WaitForSeconds ws: co.wait = Wait.Seconds; co.waitUntil = Time.timeD + ws.m_Seconds; return;
                     case WaitForFixedUpdate _: co.wait = Wait.FixedUpdate; return;
-                    case WaitForEndOfFrame _: co.wait = Wait.EndOfFrame; return;
                     case Coroutine _:
-                    case CustomYieldInstruction _:
                     case AsyncOperation _:
                         co.wait = Wait.Object; co.waitOn = cur; return;
                     case IEnumerator nested: co.stack.Push(nested); continue;

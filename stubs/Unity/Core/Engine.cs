@@ -25,7 +25,7 @@ namespace UnityEngine
         internal static event Action BeforeFrame;    // start of a frame, after Time advanced
         internal static event Action AfterFixedStep; // after each FixedUpdate pass
         internal static event Action AfterUpdate;    // after Update and coroutines, before LateUpdate
-        internal static event Action AfterReset;     // Reset() done: other parts clear their statics
+        internal static event Action AfterReset;     // never raised: Engine.Reset is gone
 
         internal static Assembly GameAssembly;
         static readonly List<MethodInfo> afterSceneBootstraps = new List<MethodInfo>();
@@ -36,19 +36,16 @@ namespace UnityEngine
         {
             GameAssembly = game;
             afterSceneBootstraps.Clear();
-            var early = new List<(RuntimeInitializeLoadType, MethodInfo)>();
+            var early = new List<MethodInfo>();
             foreach (var type in SafeTypes(game))
                 foreach (var m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
                     if (a == null || m.GetParameters().Length != 0 || m.ContainsGenericParameters) continue;
                     if (a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) afterSceneBootstraps.Add(m);
-                    else early.Add((a.loadType, m));
+                    else early.Add(m);
                 }
-            var order = new[] { RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
-                                RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad };
-            foreach (var lt in order)
-                foreach (var (t, m) in early) if (t == lt) Call(null, m, null);
+            foreach (var m in early) Call(null, m, null);
             if (SceneManagement.SceneManager.AnyLoaded) RunAfterSceneBootstraps();
         }
 
@@ -105,28 +102,6 @@ namespace UnityEngine
                     if (left > 1) System.Threading.Thread.Sleep((int)left);
                 }
             }
-        }
-
-        public static void Reset()
-        {
-            foreach (var go in objects) { go.m_Destroyed = true; foreach (var c in go.components) c.m_Destroyed = true; }
-            objects.Clear();
-            behaviours.Clear();
-            pendingStart.Clear();
-            pendingSync.Clear();
-            destroyQueue.Clear();
-            building = 0; buildingTemplate = 0;
-            Coroutines.Clear();
-            SceneManagement.SceneManager.Clear();
-            Time.Reset();
-            Random.InitState(Environment.TickCount);
-            Shader.ClearGlobals();
-            Resources.ClearCache();
-            Tags.Clear();
-            Cursor.Reset();
-            QuitRequested = false;
-            afterSceneBootstraps.Clear();
-            Guard(AfterReset);
         }
 
         public static IEnumerable<GameObject> AllObjects()

@@ -19,7 +19,6 @@ namespace UnityEngine
         internal int sceneHandle;          // SceneManager handle; DontDestroyHandle when kept
         internal Resources.PrefabNode prefabSource;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components) : this(name, false, components) { }
 
@@ -48,7 +47,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
         public int layer { get => m_Layer; set => m_Layer = value; }
         public string tag
         {
@@ -59,14 +57,6 @@ namespace UnityEngine
                 m_Tag = value;
             }
         }
-        public bool CompareTag(string tag)
-        {
-            if (!Tags.IsDefined(tag)) { Debug.LogError("Tag: " + tag + " is not defined."); return false; }
-            return m_Tag == tag;
-        }
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.SceneOf(sceneHandle);
-
         // ---- activation ----
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
@@ -122,8 +112,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = CreateComponent(componentType);
             components.Add(c);
             if (!isTemplate) Engine.RegisterComponent(c);
@@ -144,16 +133,7 @@ namespace UnityEngine
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
         public T[] GetComponents<T>() => components.Where(Matches<T>).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed).ToArray();
 
         // Pre-order walk of this object and its descendants, skipping inactive ones unless asked.
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
@@ -164,7 +144,6 @@ namespace UnityEngine
                 foreach (var g in child.gameObject.SelfAndDescendants(includeInactive)) yield return g;
         }
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (var g in SelfAndDescendants(includeInactive))
@@ -174,15 +153,9 @@ namespace UnityEngine
             }
             return default;
         }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
-            SelfAndDescendants(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
-            SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 
         IEnumerable<GameObject> SelfAndAncestors(bool includeInactive)
         {
@@ -199,35 +172,19 @@ namespace UnityEngine
             }
             return default;
         }
-        public Component GetComponentInParent(Type type, bool includeInactive = false) =>
-            SelfAndAncestors(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
         public T[] GetComponentsInParent<T>(bool includeInactive) =>
             SelfAndAncestors(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 
         // ---- messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        // Every enabled MonoBehaviour on this object that has the method; a missing one is ignored.
+        public void SendMessage(string methodName, object value)
         {
-            // Every enabled MonoBehaviour on this object that has the method; a missing one is ignored.
             foreach (var c in ComponentsSnapshot())
             {
                 if (!(c is MonoBehaviour mb) || mb.m_Destroyed || !mb.enabled) continue;
                 var m = Engine.FindMethod(c.GetType(), methodName);
-                if (m == null) continue;
-                var ps = m.GetParameters();
-                Engine.Call(c, m, ps.Length == 0 ? null : new[] { value });
+                if (m != null) Engine.Call(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
             }
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in SelfAndAncestors(true).ToList()) g.SendMessage(methodName, value, options);
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in SelfAndDescendants(false).ToList()) g.SendMessage(methodName, parameter, options);
         }
 
         // ---- finding ----
@@ -251,16 +208,11 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             if (!Tags.IsDefined(tag)) throw new UnityException("Tag: " + tag + " is not defined.");
             return Engine.AllObjectsInCreationOrder().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

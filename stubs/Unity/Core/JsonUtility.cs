@@ -38,12 +38,6 @@ namespace UnityEngine
             Overwrite(json, target);
             return target;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrEmpty(json)) return;
-            Overwrite(json, objectToOverwrite);
-        }
 
         static void Overwrite(string json, object target)
         {
