@@ -255,7 +255,9 @@ namespace GameServerStandIn
                     s.x = rep.x; s.y = rep.y; if (!string.IsNullOrEmpty(rep.dir)) s.dir = rep.dir;
                     if (!string.IsNullOrEmpty(rep.state)) s.state = rep.state;
                     if (rep.seq != e.lastReportSeq) { if (e.lastReportSeq != int.MinValue) s.seq++; e.lastReportSeq = rep.seq; }
-                    s.target = rep.target ?? ""; s.touch = rep.touchUid ?? ""; s.splash = rep.splashUid ?? "";
+                    // A hit's target stands until the host names another or calms the monster.
+                    if (!string.IsNullOrEmpty(rep.target) || rep.state == "evade") s.target = rep.target ?? "";
+                    s.touch = rep.touchUid ?? ""; s.splash = rep.splashUid ?? "";
                     if (s.touch != "" && t - e.touchAt >= 1 && Touch(m, s, s.touch)) e.touchAt = t;
                     if (s.splash != "" && t - e.splashAt >= 1 && Touch(m, s, s.splash)) e.splashAt = t;
                 }

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
     // A MonoBehaviour here (a Behaviour in Unity) so the loop sends it Awake/OnEnable.
     [RequireComponent(typeof(RectTransform))]
@@ -21,24 +21,14 @@ namespace UnityEngine
 
         public RenderMode renderMode { get => mode; set { mode = value; Fit(); } }
         public int sortingOrder;
-        public bool overrideSorting;
-        public int sortingLayerID;
-        public string sortingLayerName = "Default";
-        public Camera worldCamera;
-        public float planeDistance = 100f;
-        public bool pixelPerfect;
-        public float referencePixelsPerUnit = 100f;
-        public float scaleFactor { get => factor; set { factor = value; Fit(); } }
-
-        public bool isRootCanvas { get { var p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas { get { Canvas c = this; for (var p = transform.parent; p != null; p = p.parent) { var o = p.GetComponent<Canvas>(); if (o != null) c = o; } return c; } }
+        bool isRootCanvas { get { var p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; } }
 
         void Awake() { Fit(); }
         void OnEnable() { if (!all.Contains(this)) all.Add(this); Fit(); }
         void OnDisable() { all.Remove(this); }
         void Update() { Fit(); }
 
-        /// Lays out every canvas now: sizes the root canvases and applies the content size fitters.
+        // Lays out every canvas now: sizes the root canvases and applies the content size fitters.
         public static void ForceUpdateCanvases()
         {
             all.RemoveAll(c => c == null);
@@ -67,51 +57,34 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
 
         ScaleMode mode = ScaleMode.ConstantPixelSize;
         Vector2 reference = new Vector2(800f, 600f);
-        ScreenMatchMode match = ScreenMatchMode.MatchWidthOrHeight;
         float matchValue, factor = 1f;
 
         public ScaleMode uiScaleMode { get => mode; set { mode = value; Apply(); } }
         public Vector2 referenceResolution { get => reference; set { reference = value; Apply(); } }
-        public ScreenMatchMode screenMatchMode { get => match; set { match = value; Apply(); } }
         public float matchWidthOrHeight { get => matchValue; set { matchValue = value; Apply(); } }
         public float scaleFactor { get => factor; set { factor = Mathf.Max(0.01f, value); Apply(); } }
-        public float referencePixelsPerUnit = 100f;
 
         protected override void OnEnable() => Apply();
         protected override void OnDisable() => Apply();
 
         void Apply() { var c = GetComponent<Canvas>(); if (c != null) c.Fit(); }
 
-        /// The canvas scale Unity's CanvasScaler would give for the current screen.
+        // The canvas scale Unity's CanvasScaler would give for the current screen (matching width or height).
         internal float Factor()
         {
             if (mode != ScaleMode.ScaleWithScreenSize) return factor;
             float sw = Screen.width / reference.x, sh = Screen.height / reference.y;
-            switch (match)
-            {
-                case ScreenMatchMode.Expand: return Mathf.Min(sw, sh);
-                case ScreenMatchMode.Shrink: return Mathf.Max(sw, sh);
-                default:
-                    float log = Mathf.Lerp(Mathf.Log(sw, 2f), Mathf.Log(sh, 2f), matchValue);
-                    return Mathf.Pow(2f, log);
-            }
+            return Mathf.Pow(2f, Mathf.Lerp(Mathf.Log(sw, 2f), Mathf.Log(sh, 2f), matchValue));
         }
     }
 
     [RequireComponent(typeof(Canvas))]
-    public class GraphicRaycaster : BaseRaycaster
-    {
-        public bool ignoreReversedGraphics = true;
-    }
+    public class GraphicRaycaster : UIBehaviour { }
 
-    /// Clips its children to its rect; nothing is drawn, so it only exists.
-    public class RectMask2D : UIBehaviour
-    {
-        public Vector4 padding;
-    }
+    // Clips its children to its rect; nothing is drawn, so it only exists.
+    public class RectMask2D : UIBehaviour { }
 }

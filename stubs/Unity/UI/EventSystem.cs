@@ -4,15 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    /// Base of the UI components; the loop calls these protected messages like any MonoBehaviour's.
+    // Base of the UI components; the loop calls these protected messages like any MonoBehaviour's.
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
-        public virtual bool IsActive() => isActiveAndEnabled;
     }
 
     public class EventSystem : UIBehaviour
@@ -21,28 +17,20 @@ namespace UnityEngine.EventSystems
         GameObject selected;
         bool selecting;
 
-        /// The last enabled EventSystem.
-        public static EventSystem current
-        {
-            get { systems.RemoveAll(e => e == null); return systems.Count > 0 ? systems[systems.Count - 1] : null; }
-            set { if (value == null) return; systems.Remove(value); systems.Add(value); }
-        }
+        // The last enabled EventSystem.
+        public static EventSystem current { get { systems.RemoveAll(e => e == null); return systems.Count > 0 ? systems[systems.Count - 1] : null; } }
 
-        public GameObject firstSelectedGameObject;
         public bool alreadySelecting => selecting;
         public GameObject currentSelectedGameObject => selected != null ? selected : null;
-        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
 
         protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
         protected override void OnDisable() { systems.Remove(this); }
-        protected override void Start() { if (firstSelectedGameObject != null && selected == null) SetSelectedGameObject(firstSelectedGameObject); }
 
-        /// Deselects the old object and selects the new one (its Selectables are told, as Unity's
-        /// OnDeselect/OnSelect would).
+        // Deselects the old object and selects the new one (its Selectables are told, as Unity's
+        // OnDeselect/OnSelect would).
         public void SetSelectedGameObject(GameObject go)
         {
-            if (selecting) return;
-            if (go == selected) return;
+            if (selecting || go == selected) return;
             selecting = true;
             try
             {
@@ -55,11 +43,5 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class BaseInputModule : UIBehaviour
-    {
-        protected EventSystem eventSystem => GetComponent<EventSystem>();
-        public abstract void Process();
-    }
-
-    public abstract class BaseRaycaster : UIBehaviour { }
+    public abstract class BaseInputModule : UIBehaviour { }
 }

@@ -8,50 +8,42 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit = FitMode.Unconstrained;
+        public enum FitMode { Unconstrained, PreferredSize }
         public FitMode verticalFit = FitMode.Unconstrained;
 
         protected override void OnEnable() => SetLayout();
         protected virtual void LateUpdate() => SetLayout();
 
-        /// Applies the fit now: width first, then height (which wraps at the new width).
-        public void SetLayout()
+        // Applies the fit now: the height, wrapped at the rect's width.
+        internal void SetLayout()
         {
             var rt = transform as RectTransform;
             if (rt == null) return;
-            if (horizontalFit != FitMode.Unconstrained)
-            {
-                float w = horizontalFit == FitMode.PreferredSize ? Preferred(false) : 0f;
-                rt.sizeDelta = new Vector2(rt.sizeDelta.x + w - rt.rect.width, rt.sizeDelta.y);
-            }
             if (verticalFit != FitMode.Unconstrained)
             {
-                float h = verticalFit == FitMode.PreferredSize ? Preferred(true) : 0f;
+                float h = PreferredHeight();
                 rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y + h - rt.rect.height);
             }
         }
 
-        float Preferred(bool height)
+        float PreferredHeight()
         {
             var tmp = GetComponent<TMPro.TMP_Text>();
-            if (tmp != null && tmp.enabled) return height ? tmp.preferredHeight : tmp.preferredWidth;
+            if (tmp != null && tmp.enabled) return tmp.preferredHeight;
             var text = GetComponent<Text>();
-            if (text != null && text.enabled) return height ? text.preferredHeight : text.preferredWidth;
+            if (text != null && text.enabled) return text.preferredHeight;
             return 0f;
         }
     }
 
     public static class LayoutRebuilder
     {
-        /// Applies every active fitter under the rect, deepest first.
+        // Applies every active fitter under the rect, deepest first.
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
         {
             if (layoutRoot == null) return;
             var fitters = layoutRoot.GetComponentsInChildren<ContentSizeFitter>(false);
             for (int i = fitters.Length - 1; i >= 0; i--) if (fitters[i].enabled) fitters[i].SetLayout();
         }
-
-        public static void MarkLayoutForRebuild(RectTransform rect) => ForceRebuildLayoutImmediate(rect);
     }
 }
