@@ -59,7 +59,7 @@ namespace UnityEngine
         internal delegate bool Hook(JsonElement e, Type type, out object value);
 
         internal static bool IsSerialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsLiteral && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) &&
+            !f.IsStatic && !f.IsLiteral && !f.IsInitOnly && !f.IsNotSerialized &&
             (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.GetCustomAttribute<SerializeReference>() != null);
 
         internal static bool IsSerializableType(Type t, int depth = 0)
@@ -70,7 +70,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && depth == 0 && IsSerializableType(t.GetElementType(), 1);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return depth == 0 && IsSerializableType(t.GetGenericArguments()[0], 1);
             if (t.IsGenericTypeDefinition || t.Assembly == typeof(object).Assembly) return false;
-            return (t.Attributes & TypeAttributes.Serializable) != 0;
+            return t.IsSerializable;
         }
 
         internal static IEnumerable<FieldInfo> Fields(Type t)
