@@ -12,6 +12,8 @@ public sealed class InTown : IDisposable
     public readonly Play Play = new Play();
     static readonly HttpClient http = new HttpClient();
     public InTown() { Play.Enter("alice", "alice123"); }
+    /// Each test starts with no draft open, whatever the test before it left.
+    public Play Ready() { if (Chat.Typing) Play.Do("press Escape"); return Play; }
     public string Get(string path) => http.GetStringAsync(Play.Server.Url + path).Result;
     public string Post(string path, string json) =>
         http.PostAsync(Play.Server.Url + path, new StringContent(json, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
@@ -29,7 +31,7 @@ public class ChatTests : IClassFixture<InTown>
 {
     readonly InTown town;
     readonly Play play;
-    public ChatTests(InTown t) { town = t; play = t.Play; }
+    public ChatTests(InTown t) { town = t; play = t.Ready(); }
 
     void Say(string line) => play.Do("press Enter", "type " + line, "press Enter");
     string Bubbles() => play.Do("look ChatBubbles/ChatBubble/Text");

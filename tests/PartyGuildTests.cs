@@ -8,7 +8,7 @@ public class PartyGuildTests : IClassFixture<InTown>
 {
     readonly InTown town;
     readonly Play play;
-    public PartyGuildTests(InTown t) { town = t; play = t.Play; }
+    public PartyGuildTests(InTown t) { town = t; play = t.Ready(); }
 
     void Say(string line, float wait = 0f) => play.Do("press Enter", "type " + line, "press Enter", "wait " + wait);
     string Bob(string php, string query) => town.Get("/events/game/reborn/" + php + "?noCharacter=3&" + query);
