@@ -7,11 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 
 /// Alice in town, shared by the chat tests; Bob plays over plain HTTP against the same server.
-public sealed class InTown : IDisposable
+public sealed class ChatAliceBob : IDisposable
 {
     public readonly Play Play = new Play();
     static readonly HttpClient http = new HttpClient();
-    public InTown() { Play.Enter("alice", "alice123"); }
+    public ChatAliceBob() { Play.Enter("alice", "alice123"); }
     /// Each test starts with no draft open, whatever the test before it left.
     public Play Ready() { if (Chat.Typing) Play.Do("press Escape"); return Play; }
     public string Get(string path) => http.GetStringAsync(Play.Server.Url + path).Result;
@@ -27,11 +27,11 @@ public sealed class InTown : IDisposable
     public void Dispose() { Play.Dispose(); }
 }
 
-public class ChatTests : IClassFixture<InTown>
+public class ChatTests : IClassFixture<ChatAliceBob>
 {
-    readonly InTown town;
+    readonly ChatAliceBob town;
     readonly Play play;
-    public ChatTests(InTown t) { town = t; play = t.Ready(); }
+    public ChatTests(ChatAliceBob t) { town = t; play = t.Ready(); }
 
     void Say(string line) => play.Do("press Enter", "type " + line, "press Enter");
     string Bubbles() => play.Do("look ChatBubbles/ChatBubble/Text");

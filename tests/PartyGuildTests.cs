@@ -4,11 +4,11 @@ using UnityEngine.UI;
 using Xunit;
 
 /// Alice plays through the game; Bob answers over plain HTTP against the same server.
-public class PartyGuildTests : IClassFixture<InTown>
+public class PartyGuildTests : IClassFixture<ChatAliceBob>
 {
-    readonly InTown town;
+    readonly ChatAliceBob town;
     readonly Play play;
-    public PartyGuildTests(InTown t) { town = t; play = t.Ready(); }
+    public PartyGuildTests(ChatAliceBob t) { town = t; play = t.Ready(); }
 
     void Say(string line, float wait = 0f) => play.Do("press Enter", "type " + line, "press Enter", "wait " + wait);
     string Bob(string php, string query) => town.Get("/events/game/reborn/" + php + "?noCharacter=3&" + query);
