@@ -123,6 +123,7 @@ public static class Host
             + " skins " + Globals.race + " head " + Globals.skin_head + " hair " + Globals.skin_hairstyle
             + " body " + Globals.skin_body + " weapon " + Globals.skin_weapon
             + (NetSync.instance != null && NetSync.instance.IsHost ? " host" : " not host"));
+        o.WriteLine("clock " + GameClock.Describe());
         foreach (var r in UnityEngine.Object.FindObjectsByType<RemotePlayerV2>(FindObjectsSortMode.None))
         {
             var look = r.GetComponent<OtherPlayerSetup>();
@@ -151,6 +152,10 @@ public static class Host
                 s += " | sound " + (a.clip != null ? a.clip.name : "none") + (a.isPlaying ? " playing" : " stopped") + " volume " + a.volume.ToString("0.##", Inv);
             foreach (var t in go.GetComponents<Text>()) if (t.text != "") s += " | text " + Lines(t.text);
             foreach (var t in go.GetComponents<TMP_Text>()) if (t.text != "") s += " | text " + Lines(t.text);
+            if (go.GetComponent<LoopingSprite>() != null && go.GetComponent<SpriteRenderer>().sharedMaterial != null)
+                s += " | scroll " + go.GetComponent<SpriteRenderer>().sharedMaterial.GetFloat("_ScrollOffset").ToString("0.##", Inv);
+            if (go.GetComponent<SunShadows>() != null) s += " | sun " + Shader.GetGlobalVector("_SunShadow");
+            if (go.GetComponent<RebornCursor>() != null) s += " | cursor " + (Cursor.current != null ? Cursor.current.name : "system");
             o.WriteLine(s);
         }
     }

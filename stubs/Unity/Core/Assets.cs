@@ -95,6 +95,7 @@ namespace UnityEngine
         public static void SetGlobalColor(int nameID, Color value) => globals[IdToName(nameID)] = value;
         public static void SetGlobalVector(int nameID, Vector4 value) => globals[IdToName(nameID)] = value;
         public static void SetGlobalTexture(int nameID, Texture value) => globals[IdToName(nameID)] = value;
+        public static Vector4 GetGlobalVector(string name) => globals.TryGetValue(name, out object v) && v is Vector4 x ? x : Vector4.zero;
     }
 
     public class Material : Object
@@ -119,5 +120,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => values[name] = value;
         public void SetColor(string name, Color value) => values[name] = value;
         public void SetVector(string name, Vector4 value) => values[name] = value;
+        public float GetFloat(string name) => values.TryGetValue(name, out object v) && v is float f ? f : 0f;
     }
 }

@@ -55,10 +55,13 @@ namespace UnityEngine
 
     public static class Cursor
     {
+        /// <summary>The texture shown (null: the system cursor); the host prints it.</summary>
+        public static Texture2D current { get; private set; }
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
             if (texture != null && (hotspot.x < 0 || hotspot.y < 0 || hotspot.x >= texture.width || hotspot.y >= texture.height))
                 Debug.LogWarning("Cursor hotspot is outside the texture; the cursor is not changed.");
+            else current = texture;
         }
     }
 
