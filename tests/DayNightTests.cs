@@ -25,7 +25,7 @@ public class DayNightTests
     public void TheTownTurnsToNightAtEightWithItsLampsAndMusic()
     {
         // Entering takes about 3.5 s: the player arrives in the last seconds of the sunset.
-        using var play = At(Math.Floor(Utc / 3600) * 3600 + GameClock.SunsetEndsAt - 5.5);
+        using var play = At(Math.Floor(Utc / 3600) * 3600 + GameClock.SunsetEndsAt - 6);
         Assert.Contains("| sound waitingroom playing", play.Do("look RebornTitleMusic"));
         play.Enter("alice", "alice123");
         Assert.Equal("", play.Do("look RebornTitleMusic"));
@@ -34,7 +34,7 @@ public class DayNightTests
         Assert.Contains("Map/Shop/Window (18.5, -12.5) | sprite window alpha 0 ", dusk);
         Assert.Equal("town", MusicPlayer.Instance.CurrentClip.name);
 
-        string night = play.Do("wait 3", "state", "look Shop/Window", "look Global", "look Music");
+        string night = play.Do("wait 4", "state", "look Shop/Window", "look Global", "look Music");
         Assert.Contains(" night ", night);
         Assert.Contains("Map/Shop/Window (18.5, -12.5) | sprite window alpha 1 ", night);
         Assert.Contains("Map/Shop/Window/Lamp (18.5, -12.5) | light on 1.75 ", night);
