@@ -28,7 +28,6 @@ public sealed class Play : IDisposable
         Globals.alive = true;
         Globals.canChat = false;   // the title screen has no chat: Enter there must not start a line
         Globals.netVersion = 2;
-        Globals.canChat = false;
         Engine.LoadFirstScene(Scenes.Title);
         Engine.Frame();
     }
