@@ -12,6 +12,8 @@ public class LoginTests
     public void TitleToWorld()
     {
         using var p = new Play();
+        // A new process has no map music yet (an earlier test's would carry over).
+        if (MusicPlayer.Instance != null) Object.DestroyImmediate(MusicPlayer.Instance.gameObject);
         Assert.Contains("[Alicia Niveau 3   Guerrier]", Login(p, "alice", "alice123"));
         Assert.Contains("image 2_7", p.Do("look CharacterSelect/Body"));
         p.Do("click LOG IN", "wait 1");
@@ -20,7 +22,7 @@ public class LoginTests
         Assert.Contains("text Alicia", p.Do("look PlayerName/Text"));
         string music = p.Do("look Music");
         Assert.DoesNotContain("RebornTitleMusic", music);
-        Assert.Contains("sound town playing", music);
+        Assert.Contains("sound " + (GameClock.IsDay ? "town" : "night") + " playing", music);
     }
 
     [Fact]

@@ -26,6 +26,7 @@ public sealed class Play : IDisposable
         // A new process would start with the character not yet placed, alive and on the newer sync.
         Globals.characterFirstLoad = false;
         Globals.alive = true;
+        Globals.canChat = false;
         Globals.netVersion = 2;
         Engine.LoadFirstScene(Scenes.Title);
         Engine.Frame();
