@@ -19,6 +19,8 @@ public sealed class Play : IDisposable
         UnityWebRequest.ServerOverride = Server.Url;
         if (!booted)
         {
+            // The engine's loop holds a pool thread while web requests and the server need others.
+            System.Threading.ThreadPool.SetMinThreads(16, 16);
             Engine.Boot(typeof(Globals).Assembly);
             Scenes.RegisterAll();
             booted = true;
