@@ -126,7 +126,7 @@ public static class Host
         foreach (var r in UnityEngine.Object.FindObjectsByType<RemotePlayerV2>(FindObjectsSortMode.None))
         {
             var look = r.GetComponent<OtherPlayerSetup>();
-            o.WriteLine("player " + r.uid + " " + (look != null ? look.nickname : "") + " at " + P(r.transform.position) + " hp " + r.hp + "/" + r.maxHp);
+            o.WriteLine("player " + (string.IsNullOrEmpty(r.uid) ? r.name : r.uid) + " " + (look != null ? look.nickname : "") + " at " + P(r.transform.position) + " hp " + r.hp + "/" + r.maxHp);
         }
         foreach (var e in UnityEngine.Object.FindObjectsByType<NetEnemy>(FindObjectsSortMode.None))
             o.WriteLine("enemy " + e.enemyId + " at " + P(e.transform.position) + " " + e.state + " hp " + e.currentHp + "/" + e.maxHp);
