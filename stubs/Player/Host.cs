@@ -127,7 +127,7 @@ public static class Host
         foreach (var r in UnityEngine.Object.FindObjectsByType<RemotePlayerV2>(FindObjectsSortMode.None))
         {
             var look = r.GetComponent<OtherPlayerSetup>();
-            o.WriteLine("player " + r.uid + " " + (look != null ? look.nickname : "") + " at " + P(r.transform.position) + " hp " + r.hp + "/" + r.maxHp);
+            o.WriteLine("player " + (string.IsNullOrEmpty(r.uid) ? r.name : r.uid) + " " + (look != null ? look.nickname : "") + " at " + P(r.transform.position) + " hp " + r.hp + "/" + r.maxHp);
         }
         foreach (var e in UnityEngine.Object.FindObjectsByType<NetEnemy>(FindObjectsSortMode.None))
             o.WriteLine("enemy " + e.enemyId + " at " + P(e.transform.position) + " " + e.state + " hp " + e.currentHp + "/" + e.maxHp);
@@ -146,6 +146,7 @@ public static class Host
             foreach (var r in go.GetComponents<SpriteRenderer>())
                 s += " | sprite " + (r.sprite != null ? r.sprite.name : "none") + (r.enabled ? "" : " off")
                    + " alpha " + r.color.a.ToString("0.##", Inv) + " order " + r.sortingOrder;
+            foreach (var i in go.GetComponents<Image>()) if (i.sprite != null) s += " | image " + i.sprite.name + (i.enabled ? "" : " off");
             foreach (var l in go.GetComponents<Light2D>())
                 s += " | light " + (l.enabled ? "on" : "off") + " " + l.intensity.ToString("0.##", Inv) + " #" + ColorUtility.ToHtmlStringRGB(l.color);
             foreach (var a in go.GetComponents<AudioSource>())
