@@ -23,7 +23,9 @@ public sealed class Play : IDisposable
             Scenes.RegisterAll();
             booted = true;
         }
-        // A new process would start with the character not yet placed, alive and on the newer sync.
+        // A new process would start with the character not yet placed, alive and on the newer sync,
+        // and with no chat open on the title (its Enter would start a draft).
+        Globals.canChat = false;
         Globals.characterFirstLoad = false;
         Globals.alive = true;
         Globals.netVersion = 2;

@@ -145,6 +145,7 @@ public static class Host
             foreach (var r in go.GetComponents<SpriteRenderer>())
                 s += " | sprite " + (r.sprite != null ? r.sprite.name : "none") + (r.enabled ? "" : " off")
                    + " alpha " + r.color.a.ToString("0.##", Inv) + " order " + r.sortingOrder;
+            foreach (var g in go.GetComponents<UnityEngine.Rendering.SortingGroup>()) s += " | group order " + g.sortingOrder;
             foreach (var l in go.GetComponents<Light2D>())
                 s += " | light " + (l.enabled ? "on" : "off") + " " + l.intensity.ToString("0.##", Inv) + " #" + ColorUtility.ToHtmlStringRGB(l.color);
             foreach (var a in go.GetComponents<AudioSource>())
