@@ -16,22 +16,28 @@ public sealed class OtherClient
 
     public OtherClient(Play play, string account, string password)
     {
-        string r = http.GetStringAsync(play.Server.Url + "/reborn/login.php?nickname=" + account + "&password=" + password).Result;
+        string r = Send(new HttpRequestMessage(HttpMethod.Get, play.Server.Url + "/reborn/login.php?nickname=" + account + "&password=" + password));
         string[] p = r.Substring(2).Split('|');
         Uid = p[0]; Token = p[1];
         url = play.Server.Url + "/events/game/reborn/sync.php";
     }
 
     /// One request as bob's game (Bobby, character 3) sends it; returns his roster.
-    public NetRoster Sync(float x, float y, string map = "Town", int mx = 0, string music = "", int team = 0,
-        string state = "idle", int seq = 0, List<SyncEnemy> enemies = null)
+    public NetRoster Sync(float x, float y, string map = "Town", int mx = 0, string music = "", int team = 0, List<SyncEnemy> enemies = null)
     {
         var q = new SyncRequest { uid = Uid, token = Token, noCharacter = 3, map = map, name = "Bobby", race = "Humain-Homme",
             head = 1, hairstyle = 1, body = 1, weapon = 1, x = x, y = y, dir = mx > 0 ? "right" : "left", mx = mx,
-            state = state, seq = seq, maxHp = 55, music = music, team = team, host = enemies != null ? 1 : 0 };
+            state = "idle", maxHp = 55, music = music, team = team, host = enemies != null ? 1 : 0 };
         if (enemies != null) q.enemies = enemies;
         var body = new StringContent(JsonSerializer.Serialize(q, Json), Encoding.UTF8, "application/json");
-        return JsonSerializer.Deserialize<NetRoster>(http.PostAsync(url, body).Result.Content.ReadAsStringAsync().Result, Json);
+        return JsonSerializer.Deserialize<NetRoster>(Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = body }), Json);
+    }
+
+    // Synchronous all the way, so no thread of the pool the server and the game's requests use waits on it.
+    static string Send(HttpRequestMessage m)
+    {
+        using var resp = http.Send(m);
+        return new System.IO.StreamReader(resp.Content.ReadAsStream()).ReadToEnd();
     }
 }
 
@@ -147,16 +153,23 @@ public class OtherPlayersTests
         var bob = new OtherClient(play, "bob", "bob123");
         var bug = new List<SyncEnemy> { new SyncEnemy { id = "bug1", x = 34f, y = -28f, dir = "up", state = "idle", seq = 1 } };
         // Bob's game, there first, walks the monsters while Alicia comes in.
-        using var bobsGame = new System.Threading.Timer(_ => { try { bob.Sync(30f, -25f, enemies: bug); } catch (System.Exception) { } }, null, 0, 200);
+        bool going = true;
+        var bobsGame = new System.Threading.Thread(() =>
+        {
+            try { while (going) { bob.Sync(30f, -25f, enemies: bug); System.Threading.Thread.Sleep(200); } }
+            catch (System.Exception) { }   // the server stopped under a failed test
+        }) { IsBackground = true };
+        bobsGame.Start();
         play.Enter("alice", "alice123");
         Until(play, () => Remote() != null);
         play.Do("wait 0.3");
-        Assert.Contains("not host", play.Do("state"));
-        Assert.Contains("enemy bug1 at (34, -28)", play.Do("state"));
-        bobsGame.Dispose();
+        string s = play.Do("state");
+        Assert.True(s.Contains("not host") && s.Contains("enemy bug1 at (34, -28)"), s);
+        going = false;
+        bobsGame.Join();
 
         play.Do("wait 2.5");
-        string s = play.Do("state");
+        s = play.Do("state");
         Assert.Contains(" host", s.Replace("not host", ""));
         var e = Object.FindObjectsByType<NetEnemy>(FindObjectsSortMode.None).First(x => x.enemyId == "bug1");
         Assert.True(Vector2.Distance(e.transform.position, new Vector2(34f, -28f)) < 1f, s);
