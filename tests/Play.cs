@@ -25,10 +25,11 @@ public sealed class Play : IDisposable
             Scenes.RegisterAll();
             booted = true;
         }
-        // A new process would start with the character not yet placed, alive and on the newer sync.
+        // A new process would start with the character not yet placed, alive and on the newer sync,
+        // and with no chat open on the title (its Enter would start a draft).
+        Globals.canChat = false;
         Globals.characterFirstLoad = false;
         Globals.alive = true;
-        Globals.canChat = false;   // the title screen has no chat: Enter there must not start a line
         Globals.netVersion = 2;
         Engine.LoadFirstScene(Scenes.Title);
         Engine.Frame();
