@@ -43,13 +43,10 @@ public sealed class Play : IDisposable
         return o.ToString();
     }
 
-    /// From the title screen into the world with the account's character at that index.
-    public void Enter(string account, string password, int character = 0)
+    /// From the title screen into the world with the account's first character.
+    public void Enter(string account, string password)
     {
-        Do("click Nom", "type " + account, "click Mot", "type " + password, "press Enter", "wait 1");
-        Do("wait 1");
-        for (int i = 0; i < character; i++) Do("wait 0.5");
-        if (character > 0) Do("click Niveau");
+        Do("click Nom", "type " + account, "click Mot", "type " + password, "press Enter", "wait 2");
         Do("click LOG IN", "wait 1.5");
     }
 
