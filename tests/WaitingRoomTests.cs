@@ -18,7 +18,7 @@ public class WaitingRoomTests
         using var play = EnterRoom();
         var bob = new OtherClient(play, "bob", "bob123");
         bob.Sync(-5f, 2f, map: "WaitingRoom", team: (int)TeamZone.Side.Blue);
-        OtherPlayersTests.Until(play, () => play.Do("screen").Contains("Bobby"));
+        OtherPlayersTests.Until(play, () => play.Do("screen").Contains("Bleu\n    1 joueur\n    \n    Bobby"));
         string s = play.Do("screen");
         Assert.Contains("WaitingRoomUI/Left/Text: Bleu\n    1 joueur\n    \n    Bobby\n    \n    Sans équipe\n    1 joueur\n    \n    Aline", s);
         Assert.Contains("WaitingRoomUI/Right/Text: Rouge\n    0 joueurs", s);
