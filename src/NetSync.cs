@@ -545,6 +545,8 @@ public class NetSync : MonoBehaviour
                 splashUid = e.splashUid,
                 action = action,
             });
+            // A droplet's hit goes out once; the server hurts that player for it.
+            e.splashUid = "";
         }
         foreach (NetNpc n in npcs.Values)
             if (n != null) q.npcs.Add(n.Report());

@@ -27,6 +27,7 @@ public sealed class Play : IDisposable
         Globals.characterFirstLoad = false;
         Globals.alive = true;
         Globals.netVersion = 2;
+        Globals.canChat = false;
         Engine.LoadFirstScene(Scenes.Title);
         Engine.Frame();
     }

@@ -61,7 +61,7 @@ public sealed class GameServer
         {
             HttpListenerContext ctx;
             try { ctx = listener.GetContext(); } catch (Exception) { return; }
-            ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+            new Thread(() => Handle(ctx)) { IsBackground = true }.Start();
         }
     }
 

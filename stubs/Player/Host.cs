@@ -134,6 +134,8 @@ public static class Host
             o.WriteLine("npc " + n.id + " " + n.npcName + " at " + P(n.transform.position) + " facing " + n.Report().dir);
     }
 
+    static string Mat(Renderer r) => r.sharedMaterial != null ? " material " + r.sharedMaterial.name : "";
+
     static void Look(string part, TextWriter o)
     {
         foreach (var go in Engine.AllObjects())
@@ -144,7 +146,10 @@ public static class Host
             string s = path + " " + P(go.transform.position);
             foreach (var r in go.GetComponents<SpriteRenderer>())
                 s += " | sprite " + (r.sprite != null ? r.sprite.name : "none") + (r.enabled ? "" : " off")
-                   + " alpha " + r.color.a.ToString("0.##", Inv) + " order " + r.sortingOrder;
+                   + " alpha " + r.color.a.ToString("0.##", Inv) + " order " + r.sortingOrder + Mat(r);
+            foreach (var r in go.GetComponents<UnityEngine.Tilemaps.TilemapRenderer>()) s += " | tilemap" + Mat(r);
+            foreach (var i in go.GetComponents<Image>())
+                s += " | image " + (i.sprite != null ? i.sprite.name : "none") + " width " + i.rectTransform.sizeDelta.x.ToString("0.##", Inv) + " alpha " + i.color.a.ToString("0.##", Inv);
             foreach (var l in go.GetComponents<Light2D>())
                 s += " | light " + (l.enabled ? "on" : "off") + " " + l.intensity.ToString("0.##", Inv) + " #" + ColorUtility.ToHtmlStringRGB(l.color);
             foreach (var a in go.GetComponents<AudioSource>())

@@ -163,6 +163,7 @@ public static class Scenes
 
         p.AddComponent<OtherPlayerSetup>();
         p.AddComponent<SpriteFlash>();
+        p.AddComponent<GreyWhenDead>();
         p.AddComponent<Footsteps>();
         p.AddComponent<ChatBubble>();
         p.AddComponent<Death>();
