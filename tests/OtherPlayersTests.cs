@@ -48,7 +48,7 @@ public class OtherPlayersTests
     static GameObject Remote() => GameObject.Find("/" + Bob);
 
     /// Runs frames until the thing is seen (a roster or two away), 3 s at most.
-    public static void Until(Play play, System.Func<bool> seen)
+    internal static void Until(Play play, System.Func<bool> seen)
     {
         for (int i = 0; i < 60 && !seen(); i++) play.Do("wait 0.05");
     }
