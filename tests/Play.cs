@@ -26,7 +26,8 @@ public sealed class Play : IDisposable
             booted = true;
         }
         // A new process would start with the character not yet placed, alive and on the newer sync,
-        // and with no chat open on the title (its Enter would start a draft).
+        // with no dialog box, and with no chat open on the title (its Enter would start a draft).
+        Dialog.Close();
         Globals.canChat = false;
         Globals.characterFirstLoad = false;
         Globals.alive = true;
