@@ -66,7 +66,8 @@ public class FightTests : IDisposable
         Assert.True(Vector2.Distance(slime.transform.position, new Vector2(38, -30)) <= 0.5f);
         play.Do("wait 3");
         Assert.Null(GameObject.Find("BattleMusic"));
-        Assert.Equal(1f, MusicPlayer.Instance.GetComponent<AudioSource>().volume, 2);
+        AudioSource map = System.Array.Find(MusicPlayer.Instance.GetComponents<AudioSource>(), a => a.clip == MusicPlayer.Instance.CurrentClip);
+        Assert.Equal(1f, map.volume, 2);
     }
 
     [Fact]

@@ -12,8 +12,6 @@ public class LoginTests
     public void TitleToWorld()
     {
         using var p = new Play();
-        // A new process has no map music yet (an earlier test's would carry over).
-        if (MusicPlayer.Instance != null) Object.DestroyImmediate(MusicPlayer.Instance.gameObject);
         Assert.Contains("[Alicia Niveau 3   Guerrier]", Login(p, "alice", "alice123"));
         Assert.Contains("image 2_7", p.Do("look CharacterSelect/Body"));
         p.Do("click LOG IN", "wait 1");

@@ -26,8 +26,9 @@ public sealed class Play : IDisposable
             booted = true;
         }
         // A new process would start with the character not yet placed, alive and on the newer sync,
-        // with no dialog box, and with no chat open on the title (its Enter would start a draft).
+        // with no dialog box nor map music, and with no chat open on the title (its Enter would start a draft).
         Dialog.Close();
+        if (MusicPlayer.Instance != null) UnityEngine.Object.DestroyImmediate(MusicPlayer.Instance.gameObject);
         Globals.canChat = false;
         Globals.characterFirstLoad = false;
         Globals.alive = true;
