@@ -34,18 +34,24 @@ public class MusicIcon : MonoBehaviour
     {
         if (icons == null)
         {
-            Sprite[] all = Resources.LoadAll<Sprite>(Sheet);
-            int last = -1;
-            foreach (Sprite s in all) last = Mathf.Max(last, IndexOf(s));
-            icons = new Sprite[last + 1];
-            foreach (Sprite s in all)
-            {
-                int i = IndexOf(s);
-                if (i >= 0) icons[i] = s;
-            }
+            icons = ByIndex(Resources.LoadAll<Sprite>(Sheet));
             if (icons.Length == 0) Debug.LogWarning("[MusicIcon] nothing at Resources/" + Sheet + " - no icon over players' heads.");
         }
         return which >= 0 && which < icons.Length ? icons[which] : null;
+    }
+
+    /// <summary>Each sprite at its IndexOf; slots no sprite names stay null, unnumbered sprites are left out.</summary>
+    public static Sprite[] ByIndex(Sprite[] all)
+    {
+        int last = -1;
+        foreach (Sprite s in all) last = Mathf.Max(last, IndexOf(s));
+        Sprite[] seated = new Sprite[last + 1];
+        foreach (Sprite s in all)
+        {
+            int i = IndexOf(s);
+            if (i >= 0) seated[i] = s;
+        }
+        return seated;
     }
 
     /// <summary>The number after the last '_' of a sprite's name (sheet_12 gives 12); -1 without one.</summary>

@@ -148,19 +148,7 @@ public class OtherPlayerSetup : MonoBehaviour
         Sprite[] cells;
         if (sheets.TryGetValue(path, out cells)) return cells;
 
-        Sprite[] all = Resources.LoadAll<Sprite>("Charsets/" + path);
-        int last = -1;
-        foreach (Sprite s in all)
-        {
-            int i = MusicIcon.IndexOf(s);
-            if (i > last) last = i;
-        }
-        cells = new Sprite[last + 1];
-        foreach (Sprite s in all)
-        {
-            int i = MusicIcon.IndexOf(s);
-            if (i >= 0) cells[i] = s;
-        }
+        cells = MusicIcon.ByIndex(Resources.LoadAll<Sprite>("Charsets/" + path));
         // A missing sheet is cached empty too, and said once.
         if (cells.Length == 0) Debug.LogWarning("[OtherPlayerSetup] nothing at Resources/Charsets/" + path);
         sheets[path] = cells;

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -11,14 +10,10 @@ public class DayNightTests
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     static double Utc => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
 
-    /// A server whose clock reads `epoch` now. The run keeps one NetSync, which takes the server's
-    /// time once; a new process would take this server's.
+    /// A server whose clock reads `epoch` now.
     static Play At(double epoch)
     {
-        var play = new Play("--clock-offset", (epoch - Utc).ToString(Inv));
-        if (NetSync.instance != null)
-            typeof(NetSync).GetField("timeTaken", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(NetSync.instance, false);
-        return play;
+        return new Play("--clock-offset", (epoch - Utc).ToString(Inv));
     }
 
     [Fact]

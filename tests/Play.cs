@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -28,7 +29,11 @@ public sealed class Play : IDisposable
         // A new process would start with the character not yet placed, alive and on the newer sync,
         // with no dialog box nor map music, and with no chat open on the title (its Enter would start a draft).
         Dialog.Close();
+        // The run keeps one NetSync, which takes the server's time once; a new process takes this server's.
+        if (NetSync.instance != null)
+            typeof(NetSync).GetField("timeTaken", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(NetSync.instance, false);
         if (MusicPlayer.Instance != null) UnityEngine.Object.DestroyImmediate(MusicPlayer.Instance.gameObject);
+        MusicPlayer.SetMaster(1f, 0f);   // an earlier test may have ended dead, its music muted
         Globals.canChat = false;
         Globals.characterFirstLoad = false;
         Globals.alive = true;
