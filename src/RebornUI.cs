@@ -27,23 +27,21 @@ public static class RebornUI
     }
 
     /// <summary>
-    /// A 640x480 overlay canvas on a new child of `go`, scaled with the screen's height like the
-    /// other screens of the game.
+    /// A 640x480 overlay canvas on `go` itself, scaled with the screen's height like the other
+    /// screens of the game, so what the caller builds under `go` stands under it and a rebuild
+    /// that clears `go`'s children keeps it. `name` is the screen's name in its caller's terms.
     /// </summary>
     public static Canvas Screen(GameObject go, string name)
     {
-        var holder = new GameObject(name, typeof(RectTransform));
-        holder.transform.SetParent(go.transform, false);
-
-        var canvas = holder.AddComponent<Canvas>();
+        var canvas = go.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceOverlay;
 
-        var scaler = holder.AddComponent<CanvasScaler>();
+        var scaler = go.AddComponent<CanvasScaler>();
         scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
         scaler.referenceResolution = new Vector2(RefW, RefH);
         scaler.matchWidthOrHeight = 1f;
 
-        holder.AddComponent<GraphicRaycaster>();
+        go.AddComponent<GraphicRaycaster>();
 
         // Buttons and fields need an EventSystem reading the Input System, as ChatUI makes sure of.
         if (EventSystem.current == null)

@@ -16,6 +16,13 @@ public class PartyGuildTests : IClassFixture<ChatAliceBob>
     string[] Rows() => GameObject.Find("/PartyHUD").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
     float[] Fills() => GameObject.Find("/PartyHUD").GetComponentsInChildren<RectTransform>()
         .Where(r => r.name == "BarFill").Select(r => r.sizeDelta.x).ToArray();
+    // The panel's own Canvas, still there and enabled, with every row under it.
+    void RowsUnderCanvas()
+    {
+        var canvas = GameObject.Find("/PartyHUD").GetComponent<Canvas>();
+        Assert.True(canvas != null && canvas.enabled);
+        Assert.All(canvas.GetComponentsInChildren<Text>(), t => Assert.Same(canvas, t.GetComponentInParent<Canvas>()));
+    }
 
     [Fact]
     public void InviteJoinBarsAndLeaveOnBothSides()
@@ -29,6 +36,7 @@ public class PartyGuildTests : IClassFixture<ChatAliceBob>
         play.Do("wait 1.2");
         Assert.Equal(new[] { "Bobby   Niv 2" }, Rows());     // the others, not me
         Assert.Equal(48f, Fills()[0]);                       // hp 22/55
+        RowsUnderCanvas();
         Bob("party.php", "do=leave");
         play.Do("wait 1.2");
         Assert.Empty(Rows());
@@ -39,8 +47,10 @@ public class PartyGuildTests : IClassFixture<ChatAliceBob>
         Say("/join", 1.2f);
         Assert.Equal(1, Said("Tu as rejoint le groupe de Bobby."));
         Assert.Equal(new[] { "Bobby   Niv 2" }, Rows());
+        RowsUnderCanvas();
         Say("/leave", 1.2f);
         Assert.Empty(Rows());
+        RowsUnderCanvas();
     }
 
     [Fact]
