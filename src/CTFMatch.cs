@@ -2,51 +2,46 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
 
-/// <summary>
-/// The capture-the-flag match seen from a waiting room: once a second, while the player is in a
-/// waiting room, tells ctf.php which side they stand on and keeps the answer in State.
-/// </summary>
-public class CTFMatch : MonoBehaviour
-{
-    const float PollSeconds = 1f;
+/// The capture-the-flag match seen from a waiting room.
+///
+/// Once a second, while the player is in a waiting room, it tells ctf.php
+/// which side they stand on and keeps the answer in State.
+public class CTFMatch : MonoBehaviour {
+    private const float PollSeconds = 1f;
 
-    /// <summary>The last answer; null before the first.</summary>
+    /// The last answer. Null before the first.
     public static CTFState State;
 
-    /// <summary>The last side the player signed up for, None before any.</summary>
+    /// The last side the player signed up for. None before any.
     public static TeamZone.Side LastTeam = TeamZone.Side.None;
 
-    /// <summary>Set by the match's return, so the waiting room puts the player at their side's entrance.</summary>
+    /// Read and cleared by the waiting room, which then puts the player at
+    /// their side's entrance. The match itself, which is not among these
+    /// scripts, would set it on its way back.
     public static bool pendingEntrance;
 
-    static CTFMatch instance;
+    private static CTFMatch instance;
 
-    /// <summary>Starts polling, unless it already is.</summary>
-    public static void Open()
-    {
+    /// Starts polling, unless it already is.
+    public static void Open() {
         if (instance != null) return;
         instance = new GameObject("CTFMatch").AddComponent<CTFMatch>();
     }
 
-    void Start()
-    {
+    private void Start() {
         StartCoroutine(Poll());
     }
 
-    IEnumerator Poll()
-    {
-        while (WaitingRoom.Current != null)
-        {
+    private IEnumerator Poll() {
+        while (WaitingRoom.Current != null) {
             TeamZone.Side side = TeamZone.Mine;
             if (side != TeamZone.Side.None) LastTeam = side;
 
-            using (var www = UnityWebRequest.Get(RebornSession.Base + "ctf.php?noCharacter=" + RebornSession.charId
+            using (UnityWebRequest www = UnityWebRequest.Get(RebornSession.Base + "ctf.php?noCharacter=" + RebornSession.charId
                 + "&room=" + UnityWebRequest.EscapeURL(WaitingRoom.Current.gameName)
-                + "&team=" + (int)side))
-            {
+                + "&team=" + (int)side)) {
                 yield return www.SendWebRequest();
-                if (www.result == UnityWebRequest.Result.Success)
-                {
+                if (www.result == UnityWebRequest.Result.Success) {
                     try { State = JsonUtility.FromJson<CTFState>(www.downloadHandler.text); }
                     catch (System.ArgumentException) { Debug.LogWarning("[CTFMatch] ctf.php answered something that is not a state."); }
                 }
@@ -58,8 +53,7 @@ public class CTFMatch : MonoBehaviour
         Destroy(gameObject);
     }
 
-    void OnDestroy()
-    {
+    private void OnDestroy() {
         if (instance == this) instance = null;
     }
 }

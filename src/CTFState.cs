@@ -1,10 +1,9 @@
-/// <summary>
-/// The capture-the-flag match as ctf.php tells it: waiting or playing, and each side's ready
-/// countdown in seconds (0 = not ready).
-/// </summary>
+/// The capture-the-flag match as ctf.php tells it.
+///
+/// Waiting or playing, and each side's ready countdown in seconds (0 = not
+/// ready).
 [System.Serializable]
-public class CTFState
-{
+public class CTFState {
     public string state = "waiting";
     public int blueReady;
     public int redReady;

@@ -112,9 +112,9 @@ namespace GameServerStandIn
     /// int upper bound is exclusive).
     internal static class Combat
     {
-        public const int BaseAttack = 21, AttackPerLevel = 2, DefensePerLevel = 2, StatBase = 25;
+        public const int DefensePerLevel = 2, StatBase = 25;
         public const int BaseHp = 41, HpPerLevel = 7, BaseMp = 35, MpPerLevel = 3;
-        public const float VitHpPerPoint = 2f, MagMpPerPoint = 2f, AtkPointValue = 0.2f, DefPointValue = 0.4f;
+        public const float VitHpPerPoint = 2f, MagMpPerPoint = 2f, DefPointValue = 0.4f;
         static readonly Random rng = new Random();
         static int Round(float f) { return (int)Math.Round(f); }
 

@@ -1,6 +1,6 @@
 // Part of the stand-in for the Unity engine: what Unity's player does around the scripts — the
 // object registry, the lifecycle messages, the frame loop, deferred destruction, cloning, boot.
-// Not a Unity type: the host and the tests drive it (see the shared contract).
+// Not a Unity type: the host and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,17 +15,12 @@ namespace UnityEngine
     {
         // ---- host API ----
         static string projectRoot;
-        public static string ProjectRoot
-        {
-            get => projectRoot ??= FindProjectRoot();
-            set { projectRoot = value; Resources.ClearCache(); Tags.Clear(); }
-        }
+        public static string ProjectRoot => projectRoot ??= FindProjectRoot();
         public static bool QuitRequested;
 
         internal static event Action BeforeFrame;    // start of a frame, after Time advanced
         internal static event Action AfterFixedStep; // after each FixedUpdate pass
         internal static event Action AfterUpdate;    // after Update and coroutines, before LateUpdate
-        internal static event Action AfterReset;     // never raised: Engine.Reset is gone
 
         internal static Assembly GameAssembly;
         static readonly List<MethodInfo> afterSceneBootstraps = new List<MethodInfo>();
@@ -88,19 +83,16 @@ namespace UnityEngine
             SceneManagement.SceneManager.RunPendingLoad();
         }
 
-        public static void Run(float seconds, bool realTime = true)
+        public static void Run(float seconds)
         {
             int frames = (int)Math.Round(seconds * 60.0);
             var clock = Stopwatch.StartNew();
             for (int i = 0; i < frames && !QuitRequested; i++)
             {
                 Frame();
-                if (realTime)
-                {
-                    double due = (i + 1) * 1000.0 / 60.0;
-                    double left = due - clock.Elapsed.TotalMilliseconds;
-                    if (left > 1) System.Threading.Thread.Sleep((int)left);
-                }
+                double due = (i + 1) * 1000.0 / 60.0;
+                double left = due - clock.Elapsed.TotalMilliseconds;
+                if (left > 1) System.Threading.Thread.Sleep((int)left);
             }
         }
 

@@ -80,8 +80,6 @@ namespace UnityEngine
         static HashSet<string> tags;
         static string[] layers;
 
-        internal static void Clear() { tags = null; layers = null; }
-
         static void Load()
         {
             if (tags != null) return;

@@ -46,7 +46,6 @@ namespace UnityEngine.InputSystem
         {
             for (int i = 0; i < keys.Length; i++) keys[i] = new KeyControl();
             Engine.BeforeFrame += Tick;
-            Engine.AfterReset += Clear;
         }
 
         public KeyControl this[Key key] => keys[(int)key];
@@ -67,12 +66,6 @@ namespace UnityEngine.InputSystem
 
         // During the next frame each character goes to onTextInput and to the selected InputField.
         public void TypeText(string s) { if (s != null) typed.AddRange(s); }
-
-        void Clear()
-        {
-            typed.Clear();
-            foreach (var k in keys) { k.down = false; k.pressFrame = k.releaseFrame = int.MinValue; }
-        }
 
         // Start of a frame: hands out the typed characters and the editing keys of the focused field
         // (Backspace repeats after 0.5 s, 30 times a second).

@@ -39,7 +39,6 @@ namespace UnityEngine
                 if (hooked) return; hooked = true;
             }
             Engine.BeforeFrame += StepAll;
-            Engine.AfterReset += () => { lock (sounding) sounding.Clear(); };
         }
 
         static void StepAll()

@@ -93,7 +93,6 @@ namespace DG.Tweening
         {
             lock (running) { running.Add(t); if (hooked) return t; hooked = true; }
             Engine.AfterUpdate += StepAll;
-            Engine.AfterReset += () => { lock (running) running.Clear(); };
             return t;
         }
         internal static void Remove(Tween t) { lock (running) running.Remove(t); }

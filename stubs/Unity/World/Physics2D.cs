@@ -103,7 +103,6 @@ namespace UnityEngine
         {
             lock (gate) { if (hooked) return; hooked = true; }
             Engine.AfterFixedStep += TriggerStep;
-            Engine.AfterReset += () => { pairs = new Dictionary<(int, int), (Collider2D, Collider2D)>(); ignored.Clear(); };
         }
 
         public static void SyncTransforms() { }
