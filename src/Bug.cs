@@ -57,6 +57,9 @@ public class Bug : EnemyBehavior
 
     const string WalkSound = "bug_walk";
 
+    // The copy in the air draws at this order, whatever the body's.
+    const int CopyOrder = 5;
+
     // ------------------------------------------------------------ state
 
     float nextRoll;
@@ -176,8 +179,9 @@ public class Bug : EnemyBehavior
         // And it is no longer busy, or a bug disabled in the air would never walk again.
         if (enemy != null) enemy.busy = false;
 
-        // Any coroutine is already stopped by disabling, so only the handle is dropped and the
-        // next Play starts fresh.
+        // Disabling the component alone does not stop a coroutine, so the hop is stopped here and
+        // the next Play starts fresh.
+        if (running != null) StopCoroutine(running);
         running = null;
     }
 
@@ -335,8 +339,8 @@ public class Bug : EnemyBehavior
             if (real != null)
             {
                 shadow.sortingLayerID = real.sortingLayerID;
-                // One below the body so it draws beneath the copy.
-                shadow.sortingOrder   = real.sortingOrder - 1;
+                // One below the body, and below the copy, so it draws beneath both.
+                shadow.sortingOrder   = Mathf.Min(real.sortingOrder, CopyOrder) - 1;
             }
         }
 
@@ -351,7 +355,7 @@ public class Bug : EnemyBehavior
             {
                 fake.sortingLayerID = real.sortingLayerID;
                 // A fixed order rather than one taken from the body.
-                fake.sortingOrder   = 5;
+                fake.sortingOrder   = CopyOrder;
             }
         }
 
@@ -378,7 +382,7 @@ public class Bug : EnemyBehavior
             shadow.transform.localPosition = new Vector3(0f, GroundDropY, 0f);
             // Redone every frame in case the body's order changes mid-hop.
             if (real != null)
-                shadow.sortingOrder = real.sortingOrder - 1;
+                shadow.sortingOrder = Mathf.Min(real.sortingOrder, CopyOrder) - 1;
 
             // Shrinks with the height, so a smaller shadow reads as "in the air".
             float s = 1f - ShadowShrink * (h / Mathf.Max(0.0001f, ArcHeight));

@@ -31,7 +31,7 @@ public static class ChatCommands
         }
 
         // Verbs match in any case; the argument keeps its own case.
-        switch (verb.ToLower())
+        switch (verb.ToLowerInvariant())
         {
             // Bumping LogVersion makes ChatUI rebuild the transcript; without it the cleared lines
             // would stay on screen.

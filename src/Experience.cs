@@ -74,6 +74,8 @@ public class Experience : MonoBehaviour
             Debug.Log("Leveled up! Current Level: " + Globals.level);
             Debug.Log("XP needed for next level: " + Globals.requiredExp);
         }
+        // Already played above, so FixedUpdate does not play it again for these levels.
+        shownLevel = Globals.level;
 
         if (Globals.level >= MaxLevel)
         {

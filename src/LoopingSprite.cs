@@ -27,6 +27,8 @@ public class LoopingSprite : MonoBehaviour
 
     void Start() { Apply(); }
     void OnValidate() { Apply(); }
+    // The material is this strip's own, made at play time, so it goes with it.
+    void OnDestroy() { if (mat != null) Destroy(mat); }
 
     /// <summary>
     /// Sizes the tiled strip and, while playing, sets up the scrolling

@@ -504,7 +504,7 @@ public class NetEnemy : MonoBehaviour
             if (c.gameObject.name == "Hitbox") { continue; }
             if (c.GetComponentInParent<Movement>() != null)
             {
-                if (!CarriedBody.Carried)
+                if (!CarriedBody.Carried && Globals.alive)
                 {
                     touchUid = Globals.uid;
                     return;

@@ -69,6 +69,7 @@ public class RebornDayNight : MonoBehaviour
         // without one of its own shows up. Without the second check the first one would
         // make the decision for good.
         if (light2d != null && light2d != spare) return;
+        Light2D was = light2d;
 
         // Adopt a global light the scene already has rather than making a second one.
         Light2D found = null;
@@ -92,8 +93,8 @@ public class RebornDayNight : MonoBehaviour
         }
 
         // Snaps to the target on the next frame rather than easing from whatever the adopted light
-        // held.
-        started = false;    // a newly adopted light is not in the colour it is set to
+        // held; the spare kept from the frame before eases on.
+        if (light2d != was) started = false;    // a newly adopted light is not in the colour it is set to
     }
 
     private void Update()

@@ -95,6 +95,7 @@ public class RebornGuild : MonoBehaviour
             // Only polls with an active session and a valid character id; otherwise it just waits.
             if (RebornSession.Active && RebornSession.charId > 0)
                 yield return Poll();
+            else yield return null;   // a queued action skips the wait below, so this frame is the wait
 
             var waited = 0f;
             while (waited < PollSeconds && pending == "") { waited += 0.25f; yield return new WaitForSeconds(0.25f); }

@@ -16,11 +16,11 @@ public static class RebornSession {
     // onFail's argument is the server's own answer body when it turns the login down, so its
     // wording is what gets shown; a request that doesn't get through gives a fixed message.
     public static IEnumerator Login(string nickname, string password, System.Action<string> onOk, System.Action<string> onFail) {
-        string url = LoginUrl
-                   + "?nickname=" + UnityWebRequest.EscapeURL(nickname)
-                   + "&password=" + UnityWebRequest.EscapeURL(password);
+        // Sent as a form in the body, so the password stays out of the address that logs and caches keep.
+        string form = "nickname=" + UnityWebRequest.EscapeURL(nickname)
+                    + "&password=" + UnityWebRequest.EscapeURL(password);
 
-        using var www = UnityWebRequest.Get(url);
+        using var www = UnityWebRequest.Post(LoginUrl, form, "application/x-www-form-urlencoded");
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success) {

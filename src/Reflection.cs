@@ -25,6 +25,7 @@ public class Reflection : MonoBehaviour
     Transform flip;
     SpriteRenderer[] copies;
     Collider2D[] bodies;                                           // the real hitboxes - where the feet actually are
+    Material skin;                                                 // made for this reflection alone, destroyed with it
 
     float phase;                                                   // this copy's wobble, so a group does not move as one
 
@@ -42,6 +43,7 @@ public class Reflection : MonoBehaviour
         // The reflection's root is not parented to the character, so it has to be destroyed with
         // it.
         if (root != null) Destroy(root.gameObject);
+        if (skin != null) Destroy(skin);
     }
 
     // The body parts in the order GroupAlpha names them.  Without a GroupAlpha,
@@ -78,7 +80,7 @@ public class Reflection : MonoBehaviour
         flip = flipGo.transform;
 
         copies = new SpriteRenderer[parts.Length];
-        var skin = Skin();
+        skin = Skin();
         for (int i = 0; i < parts.Length; i++)
         {
             var go = new GameObject(parts[i].name);

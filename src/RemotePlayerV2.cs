@@ -83,7 +83,7 @@ public class RemotePlayerV2 : MonoBehaviour
         return f;
     }
 
-    /// <summary>Moves the hitbox to the facing of the current attack frame; the collider itself stays off.</summary>
+    /// <summary>Moves the hitbox to the facing of the current attack frame; the collider is on for its first frames.</summary>
     private void UpdateHitbox(int frame)
     {
         if (hitboxCollider == null) return;
@@ -92,12 +92,14 @@ public class RemotePlayerV2 : MonoBehaviour
         if (frame >= 0)
         {
             hitbox.localPosition = Charset.AttackHitboxOffset(dir);
+            hitting = frame < Charset.AttackHitboxFrames;
         }
         // A fresh swing clears the set of targets struck, so each swing can hit each target once.
         if (hitting && !hitboxCollider.enabled) alreadyHit.Clear();
 
         // Assigned only on a change, so the collider is not toggled every frame.
         if (hitboxCollider.enabled != hitting) hitboxCollider.enabled = hitting;
+        if (hitting) SwingHit.Apply(hitboxCollider, uid, alreadyHit);
     }
 
     /// <summary>See <see cref="Combat.PlayerDefense"/>: computed from the level the other player's max hp puts them at, scaled by <see cref="Combat.PvpDefenseFactor"/>.</summary>
@@ -114,7 +116,7 @@ public class RemotePlayerV2 : MonoBehaviour
     /// <summary>The child that carries this player's sword hitbox.</summary>
     private UnityEngine.Transform hitbox;
 
-    /// <summary>The rectangle of this player's sword reach. Moved along with the swing, but kept disabled.</summary>
+    /// <summary>The rectangle of this player's sword reach. Moved along with the swing, and on while it can strike.</summary>
     private BoxCollider2D hitboxCollider;
 
     public string Facing { get { return dir; } }

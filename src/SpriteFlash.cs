@@ -66,6 +66,14 @@ public class SpriteFlash : MonoBehaviour
         running = null;
     }
 
+    // Deactivating the character stops the blink, which then never reaches its own finish.
+    void OnDisable()
+    {
+        if (running == null) return;
+        SetAlpha(baseAlpha);
+        running = null;
+    }
+
     void SetAlpha(float a)
     {
         foreach (var r in parts)

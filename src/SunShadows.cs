@@ -493,16 +493,19 @@ public class SunShadows : MonoBehaviour
         }
         if (quad != null)
         {
+            Kill(quad.sprite);
             Kill(quad.gameObject);
             quad = null;
         }
         if (wallQuad != null)
         {
+            Kill(wallQuad.sprite);
             Kill(wallQuad.gameObject);
             wallQuad = null;
         }
         if (aboveQuad != null)
         {
+            Kill(aboveQuad.sprite);
             Kill(aboveQuad.gameObject);
             aboveQuad = null;
         }
@@ -512,7 +515,7 @@ public class SunShadows : MonoBehaviour
     /// <summary>
     /// Destroy is deferred and only valid in play mode; outside it DestroyImmediate is needed.
     /// </summary>
-    static void Kill(GameObject go)
+    static void Kill(Object go)
     {
         if (Application.isPlaying)
             Destroy(go);
@@ -528,8 +531,10 @@ public class SunShadows : MonoBehaviour
         Shader.SetGlobalTexture(MaskId, Texture2D.blackTexture);
         Shader.SetGlobalTexture(MaskAboveId, Texture2D.blackTexture);
         maskWall.Release();
+        Kill(maskWall);
         maskWall = null;
         maskAbove.Release();
+        Kill(maskAbove);
         maskAbove = null;
         shotTaken = false;
     }

@@ -20,7 +20,7 @@ public sealed class ChatAliceBob : IDisposable
     /// Bob's client: one sync on the town map, saying `chat` as line `seq`; returns the roster.
     public string BobSync(string chat = "", int seq = 0, int hp = 55)
     {
-        string[] t = Get("/reborn/login.php?nickname=bob&password=bob123").Substring(2).Split('|');
+        string[] t = Play.Login("bob", "bob123");
         return Post("/events/game/reborn/sync.php", "{\"uid\":\"" + t[0] + "\",\"token\":\"" + t[1] + "\",\"noCharacter\":3,\"map\":\"Town\",\"x\":30,\"y\":-25,"
             + "\"chat\":\"" + chat + "\",\"chatSeq\":" + seq + ",\"save\":1,\"level\":2,\"hp\":" + hp + ",\"maxHp\":55}");
     }

@@ -36,6 +36,15 @@ public class DayNightTests
         Assert.Contains("Global Light 2D (0, 0) | light on 0.28 #6678BD", night);
         Assert.Contains("| sound night playing", night);
         Assert.Equal("night", MusicPlayer.Instance.CurrentClip.name);
+
+        // The sun's shadows turned off let their masks go.
+        var sun = UnityEngine.Object.FindFirstObjectByType<SunShadows>();
+        var mask = (RenderTexture)typeof(SunShadows).GetField("maskWall", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sun);
+        Assert.True(mask != null);
+        sun.enabled = false;
+        play.Do("wait 0.05");
+        Assert.True(mask == null);
+        sun.enabled = true;
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class DeathTests
     static void StrikeDown(Play play)
     {
         using var http = new HttpClient();
-        string[] login = http.GetStringAsync(play.Server.Url + "/login.php?nickname=bob&password=bob123").Result.Substring(2).Split('|');
+        string[] login = play.Login("bob", "bob123");
         string body = "{\"uid\":\"" + login[0] + "\",\"token\":\"" + login[1] + "\",\"noCharacter\":3,\"map\":\"Town\",\"x\":40,\"y\":-35,"
             + "\"hits\":[{\"target\":\"" + Globals.uid + "\",\"player\":1,\"dmg\":500}]}";
         http.PostAsync(play.Server.Url + "/sync.php", new StringContent(body, Encoding.UTF8, "application/json")).Wait();

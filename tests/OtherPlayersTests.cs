@@ -16,8 +16,7 @@ public sealed class OtherClient
 
     public OtherClient(Play play, string account, string password)
     {
-        string r = Send(new HttpRequestMessage(HttpMethod.Get, play.Server.Url + "/reborn/login.php?nickname=" + account + "&password=" + password));
-        string[] p = r.Substring(2).Split('|');
+        string[] p = play.Login(account, password);
         Uid = p[0]; Token = p[1];
         url = play.Server.Url + "/events/game/reborn/sync.php";
     }
@@ -101,16 +100,25 @@ public class OtherPlayersTests
         rp.Receive(p, a);
         play.Do("wait 0.05");
         Assert.True(rp.Attacking);
+        var sword = rp.transform.Find("Hitbox").GetComponent<BoxCollider2D>();
+        Assert.True(sword.enabled);                              // the swing's first frames strike
         Assert.NotNull(Object.FindFirstObjectByType<DamageNumber>());
         Assert.True(rp.GetComponent<AudioSource>().isPlaying);
         Assert.True(rp.transform.position.x < 11.5f);            // 2 units: glided to, not jumped
 
         play.Do("wait 0.3");
         Assert.False(rp.Attacking);                              // nine frames of 0.0324 s
+        Assert.False(sword.enabled);
         p.state = "hurt"; p.seq = 6;
         rp.Receive(p, a);
         play.Do("wait 0.05");
-        Assert.Equal(0f, rp.transform.Find("Body").GetComponent<SpriteRenderer>().color.a);   // the hurt blink
+        var body = rp.transform.Find("Body").GetComponent<SpriteRenderer>();
+        Assert.Equal(0f, body.color.a);                          // the hurt blink
+        rp.gameObject.SetActive(false);                          // put away mid-blink, then dead
+        rp.gameObject.SetActive(true);
+        p.hp = 0;
+        rp.Receive(p, a);
+        Assert.Equal(0.6f, body.color.a);
 
         p.x = 16f; p.state = "attack"; p.seq = 7;
         rp.Receive(p, a);

@@ -83,5 +83,15 @@ public class PartyGuildTests : IClassFixture<ChatAliceBob>
         Assert.Contains("Candidature en attente chez Les Loups.", Chat.Log.Last());
         Bob("guild.php", "do=refuse&name=Alicia");
         Bob("guild.php", "do=leave");
+
+        // Queued before a character is in play, an action waits for one rather than freezing the game.
+        int id = RebornSession.charId;
+        RebornSession.charId = 0;
+        bool ran = System.Threading.Tasks.Task.Run(() => Say("/guildcreate Les Ours", 0.5f)).Wait(10000);
+        RebornSession.charId = id;
+        Assert.True(ran, "the game froze");
+        play.Do("wait 0.5");
+        Assert.Equal(1, Said("Guilde Les Ours creee. Tu en es le chef."));
+        Say("/leaveguild", 0.5f);
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -9,6 +11,7 @@ using UnityEngine.Networking;
 public sealed class Play : IDisposable
 {
     static bool booted;
+    static readonly HttpClient http = new HttpClient();
     public readonly GameServer Server;
 
     public Play(params string[] serverArgs)
@@ -55,6 +58,14 @@ public sealed class Play : IDisposable
     {
         Do("click Nom", "type " + account, "click Mot", "type " + password, "press Enter", "wait 2");
         Do("click LOG IN", "wait 1.5");
+    }
+
+    /// Another client's login on this server, sent as the game sends it: its uid and token.
+    public string[] Login(string account, string password)
+    {
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["nickname"] = account, ["password"] = password });
+        using var answer = http.Send(new HttpRequestMessage(HttpMethod.Post, Server.Url + "/reborn/login.php") { Content = form });
+        return new StreamReader(answer.Content.ReadAsStream()).ReadToEnd().Substring(2).Split('|');
     }
 
     public void Dispose()

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -121,8 +120,7 @@ public class TalkTests
         using var play = new Play();
         play.Enter("alice", "alice123");
         using var http = new HttpClient();
-        var answer = http.Send(new HttpRequestMessage(HttpMethod.Get, play.Server.Url + "/login.php?nickname=bob&password=bob123"));
-        string[] login = new StreamReader(answer.Content.ReadAsStream()).ReadToEnd().Substring(2).Split('|');
+        string[] login = play.Login("bob", "bob123");
         string talk = "{\"uid\":\"" + login[0] + "\",\"token\":\"" + login[1] + "\",\"noCharacter\":3,\"map\":\"Town\",\"x\":30,\"y\":-25,\"dir\":\"left\",\"talking\":\"flaneuse\"}";
         bool going = true;
         var bob = new Thread(() => { while (going) { http.Send(new HttpRequestMessage(HttpMethod.Post, play.Server.Url + "/sync.php") { Content = new StringContent(talk, Encoding.UTF8) }); Thread.Sleep(100); } });

@@ -99,7 +99,7 @@ namespace GameServerStandIn
                 Tick();
                 switch (page)
                 {
-                    case "login.php": return Login(Get(q, "nickname"), q["password"] ?? "");
+                    case "login.php": { var f = System.Web.HttpUtility.ParseQueryString(post); return Login(Get(f, "nickname"), f["password"] ?? ""); }
                     case "characters.php": return Characters(Get(q, "uid"), Get(q, "token"));
                     case "create.php": return Create(Get(q, "uid"), Get(q, "token"), Get(q, "name"), Get(q, "race"));
                     case "party.php": return Out(Party(Get(q, "do"), Int(q, "noCharacter"), Get(q, "name")));
