@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// The crate and the lantern (issue 14).
+/// The crate and the lantern.
 public class CrateLanternTests
 {
     static SpriteRenderer Sprite(string path) => GameObject.Find(path).GetComponent<SpriteRenderer>();

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// Issue 13: day and night, rain, the title music, through the server's --clock-offset.
+/// Day and night, rain, the title music, through the server's --clock-offset.
 public class DayNightTests
 {
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;

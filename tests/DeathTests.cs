@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Tilemaps;
 using Xunit;
 
-/// Issue 11: die and come back (alice's Alicia in the town).
+/// Die and come back (alice's Alicia in the town).
 public class DeathTests
 {
     /// Bob, on the town too, strikes Alicia through sync.php (both have pvp on) for all her health.

@@ -3,7 +3,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-/// Issue 10: fight monsters, gain experience and levels (alice's Alicia in the town).
+/// Fight monsters, gain experience and levels (alice's Alicia in the town).
 public class FightTests : IDisposable
 {
     readonly Play play = new Play();

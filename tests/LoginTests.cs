@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
 
-/// Issue 5: log in, choose a character, create one.
+/// Log in, choose a character, create one.
 public class LoginTests
 {
     static string Login(Play p, string account, string password) =>

@@ -2,7 +2,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-/// Issue 16: the older per-map sync (netVersion 1), the other player played by hand against the server.
+/// The older per-map sync (netVersion 1), the other player played by hand against the server.
 public class OldSyncTests
 {
     const string Bob = "b0b5a5e0f84e2c9d1b7f3a6c0e1d0b02";

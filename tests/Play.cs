@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 
-/// Plays the game the way stubs/Player does, for the job tests: the engine is booted once for the
+/// Plays the game the way stubs/Player does, for the tests: the engine is booted once for the
 /// whole run, each test gets its own server stand-in and starts again from the title screen.
 public sealed class Play : IDisposable
 {

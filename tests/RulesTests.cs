@@ -6,7 +6,7 @@ using Xunit;
 // The game's statics and the engine stand-in are shared by every test, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// The rules the first commit's scripts already hold: formulae and small parsers.
+/// The rules the scripts hold: formulae and small parsers.
 public class CombatRulesTests
 {
     [Fact]

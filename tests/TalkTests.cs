@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// Talking in the town (issue 9): the townspeople, the sign, the shop and the inn.
+/// Talking in the town: the townspeople, the sign, the shop and the inn.
 public class TalkTests
 {
     static void Die(Play play)

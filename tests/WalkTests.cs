@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
-/// Issue 6: walk the map.
+/// Walk the map.
 public class WalkTests
 {
     static Transform Me => GameObject.Find("/Player").transform;
