@@ -65,10 +65,10 @@ public class ChatBubble : MonoBehaviour
 
         // A height over 1.2 font sizes, 8.4 here, is taken to mean a wrapped line, which earns 4
         // extra pixels on top.
-        float textH = h > FontSize * 1.2f ? MultiLineTopPad : 0f;  // more than one line
+        float multiLinePad = h > FontSize * 1.2f ? MultiLineTopPad : 0f;  // more than one line
         root.sizeDelta = new Vector2(
             w + 2 * PadSide,
-            Mathf.Max(h + PadTop + PadBottom + textH, BottomH + 6) + MiddleExtra);
+            Mathf.Max(h + PadTop + PadBottom + multiLinePad, BottomH + 6) + MiddleExtra);
         Debug.Log("[ChatBubble] \"" + text + "\" want=" + want.x.ToString("0.#") + "x" + want.y.ToString("0.#") + " root=" + root.sizeDelta.x.ToString("0.#") + "x" + root.sizeDelta.y.ToString("0.#") + " canvasScale=" + (scaler == null ? -1f : scaler.scaleFactor).ToString() + " orthoSize=" + (Camera.main == null ? -1f : Camera.main.orthographicSize).ToString() + " screenH=" + Screen.height.ToString() + " pieces=" + (root.childCount - 1).ToString());
         shownAt = Time.time;
         root.gameObject.SetActive(true);

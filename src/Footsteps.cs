@@ -28,9 +28,9 @@ public class Footsteps : MonoBehaviour
         float gap = now - lastAt;
         // Either the ordinary step gap has passed, or the surface changed
         // and the shorter gap has passed.
-        bool byDistance = gap >= StepGap;
+        bool byTime = gap >= StepGap;
         bool bySurface = surface != lastSurface && gap >= QuickGap;
-        if (!byDistance && !bySurface)
+        if (!byTime && !bySurface)
         {
             return;
         }

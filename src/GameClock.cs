@@ -308,8 +308,8 @@ public static class GameClock
     public static float MinutesUntilRain()
     {
         double now = Now;
-        long sSecs = RainSlotMinutes * 60L;
-        long here = (long)Math.Floor(now / sSecs);
+        long slotSeconds = RainSlotMinutes * 60L;
+        long here = (long)Math.Floor(now / slotSeconds);
         // Looks 40 slots, 400 minutes, ahead. A window still running counts, and its negative wait
         // is clamped to 0.
         for (long slot = here; slot < here + 40; slot++)

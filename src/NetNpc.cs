@@ -173,12 +173,11 @@ public class NetNpc : MonoBehaviour
             // Stop where he stands once the talk ends, rather than finish an old step.
             if (host) { target = transform.position; }
         }
-        // This local shadows the field: on the host, a person in conversation or reported busy
-        // neither wanders nor follows.
-        bool placed = host
+        // On the host, a person in conversation or reported busy neither wanders nor follows.
+        bool held = host
             && ((talking == this && Dialog.Open) || (NetSync.instance != null && NetSync.instance.BusyNpc(id)));
         Vector2 before = transform.position;
-        if (!placed)
+        if (!held)
         {
             if (host)
             {
@@ -193,10 +192,10 @@ public class NetNpc : MonoBehaviour
         Vector2 movedBy = (Vector2)transform.position - before;
         if (talking == this && Dialog.Open)
         {
-            GameObject self = GameObject.Find("/Player");
-            if (self != null)
+            GameObject player = GameObject.Find("/Player");
+            if (player != null)
             {
-                Face((Vector2)self.transform.position - (Vector2)transform.position);
+                Face((Vector2)player.transform.position - (Vector2)transform.position);
             }
         }
         else if (leash <= 0f)

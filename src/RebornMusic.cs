@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The title screen's looping track.
-// It lives on its own little everything-object with DontDestroyOnLoad, so scene switches don't cut
+// It lives on its own little GameObject with DontDestroyOnLoad, so scene switches don't cut
 // it - and so the music can be stopped without anything spawning more of it.
 public static class RebornMusic {
     public const string Clip = "Musics/waitingroom"; // from Resources/, no extension

@@ -313,8 +313,8 @@ public class RemotePlayerV2 : MonoBehaviour
 
         // Used when the carrier has no SortingGroup of its own.
         int behind = 4;
-        SortingGroup carried = carrier != null ? carrier.GetComponent<SortingGroup>() : null;
-        if (carried != null) behind = carried.sortingOrder;
+        SortingGroup carrierSorting = carrier != null ? carrier.GetComponent<SortingGroup>() : null;
+        if (carrierSorting != null) behind = carrierSorting.sortingOrder;
 
         // Facing up, the carried player's back is toward the viewer, so they are drawn behind the
         // carrier. Facing any other way, they are drawn in front.

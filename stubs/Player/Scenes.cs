@@ -286,13 +286,13 @@ public static class Scenes
         keeper.equipment = new[] { 1, 2 };
         keeper.facing = ShopKeeper.Way.Down;
 
-        var host = Person("Innkeeper", 36f, -16f, 2).AddComponent<Innkeeper>();
-        host.teleportToScene = "Inn";
-        host.coordX = InnArrival.x;
-        host.coordY = InnArrival.y;
-        host.coordDir = "up";
-        host.price = 20;
-        host.facing = ShopKeeper.Way.Down;
+        var innkeeper = Person("Innkeeper", 36f, -16f, 2).AddComponent<Innkeeper>();
+        innkeeper.teleportToScene = "Inn";
+        innkeeper.coordX = InnArrival.x;
+        innkeeper.coordY = InnArrival.y;
+        innkeeper.coordDir = "up";
+        innkeeper.price = 20;
+        innkeeper.facing = ShopKeeper.Way.Down;
 
         var revival = Root("RevivalPoint", 16f, -25f);
         Art(Child(revival, "Portal"), "Events/evento2", 2).enabled = false;
