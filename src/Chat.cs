@@ -29,9 +29,9 @@ public class Chat : MonoBehaviour
     public static float MyLineAt = -999f;
     public static int ScrollPages;
     /// <summary>A system line, in its own colour.</summary>
-    public static void Server(string line) { Add(ChatStyle.In("#FFD24A", ChatStyle.Safe(line))); }
+    public static void Server(string line) { Add(ChatStyle.In(ChatStyle.Server, ChatStyle.Safe(line))); }
     /// <summary>What a command got back when it failed, in its own colour.</summary>
-    public static void Error(string line) { Add(ChatStyle.In("#FF6E6E", ChatStyle.Safe(line))); }
+    public static void Error(string line) { Add(ChatStyle.In(ChatStyle.Error, ChatStyle.Safe(line))); }
     public static void Said(string channel, string speaker, string words) { Add(ChatStyle.Said(channel, speaker, words)); }
 
     // The last lines I sent, so Up-Arrow can bring one back to send again.

@@ -103,7 +103,7 @@ public static class Combat
         // 12 percent of 29 is 3.48, so swing 3 and results 26 to 32. The +1 is there because
         // Random.Range excludes its upper bound for ints.
         int swing = Mathf.Max(1, Mathf.RoundToInt(core * 0.12f));
-        return Mathf.Max(1, core + Random.Range(-swing, swing + 1));
+        return Mathf.Max(MinDamage, core + Random.Range(-swing, swing + 1));
     }
 
     /// Mine, from the stats a save carries.

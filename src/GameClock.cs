@@ -286,7 +286,7 @@ public static class GameClock
     /// day, starting at 06:00.
     /// </summary>
     public static int GameMinutes =>
-        (Mathf.FloorToInt(SecondsIntoHour / 3600f * 24 * 60) + MidnightOffsetHours * 60) % (24 * 60);
+        (Mathf.FloorToInt(SecondsIntoHour / (float)HourSeconds * 24 * 60) + MidnightOffsetHours * 60) % (24 * 60);
 
     /// <summary>The whole clock on one line, for the HUD and the log.</summary>
     public static string Describe()

@@ -163,7 +163,7 @@ public class MapConfig : MonoBehaviour {
         if (kind != MapKind.Outside && player.CurrentClip != NightClip) return;
         // Outdoors the change follows the sunset or sunrise and is slow; elsewhere only a leftover
         // is replaced, so it is quick.
-        float secs = kind == MapKind.Outside ? 20f : 1f;
+        float secs = kind == MapKind.Outside ? MusicPlayer.CrossfadeSeconds : MusicPlayer.QuickFadeSeconds;
         MusicPlayer.Play(wanted, secs);
     }
 

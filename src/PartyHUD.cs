@@ -123,7 +123,7 @@ public class PartyHUD : MonoBehaviour
     private void Layer(RectTransform box, string path)
     {
         var sprites = Resources.LoadAll<Sprite>(path);
-        var index = Charset.Part("down", 1);
+        var index = Charset.Part("down", Charset.Stand);
         // A missing sheet or one too short for the frame skips that layer rather than failing the
         // portrait.
         if (sprites == null || index < 0 || index >= sprites.Length) return;

@@ -98,7 +98,7 @@ public class RebornCharacterCreation : MonoBehaviour
             raceButtons[i].GetComponentInChildren<Text>().text = i == index ? "> " + races[i] + " <" : races[i];
 
         var sprites = Resources.LoadAll<Sprite>("Charsets/race/" + races[index]);
-        var frame = Charset.Part("down", 1);
+        var frame = Charset.Part("down", Charset.Stand);
         preview.enabled = sprites != null && frame >= 0 && frame < sprites.Length;
         if (preview.enabled) preview.sprite = sprites[frame];
     }

@@ -128,12 +128,12 @@ public class RebornCharacterSelect : MonoBehaviour
         loginButton.interactable = true;
         var c = RebornSession.characters[index];
 
-        // Facing down, step 1. Weapon uses the walking frames instead.
-        var frame = Charset.Part("down", 1);
+        // Facing down, standing. Weapon uses the walking frames instead.
+        var frame = Charset.Part("down", Charset.Stand);
         Show(previewRace, "Charsets/race/" + c.race, frame);
         Show(previewBody, "Charsets/body/" + c.skin_body, frame);
         Show(previewHair, "Charsets/hairstyle/" + c.skin_hairstyle, frame);
-        Show(previewWeapon, "Charsets/weapon/" + c.skin_weapon, Charset.WeaponWalk("down", 1));
+        Show(previewWeapon, "Charsets/weapon/" + c.skin_weapon, Charset.WeaponWalk("down", Charset.Stand));
     }
 
     private void Show(UnityEngine.UI.Image img, string path, int index)

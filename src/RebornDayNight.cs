@@ -169,17 +169,17 @@ public class RebornDayNight : MonoBehaviour
         // for the last 3.
         var sec = GameClock.SecondsIntoHour;
 
-        if (sec < 1920)
+        if (sec < GameClock.DayEndsAt)
         {
             colour = DayColour;
             amount = DayAmount;
             return;
         }
 
-        if (sec < 2100)
+        if (sec < GameClock.SunsetEndsAt)
         {
             // Each 180 s transition is split into two 90 s halves through the middle colour.
-            var t = Mathf.InverseLerp(1920f, 2100f, sec);
+            var t = Mathf.InverseLerp(GameClock.DayEndsAt, GameClock.SunsetEndsAt, sec);
 
             if (t < 0.5f)    // day -> sunset
             {
@@ -196,7 +196,7 @@ public class RebornDayNight : MonoBehaviour
             return;
         }
 
-        if (sec < 3420)
+        if (sec < GameClock.NightEndsAt)
         {
             colour = NightColour;
             amount = NightAmount;
@@ -206,7 +206,7 @@ public class RebornDayNight : MonoBehaviour
         {
             // Covers 3420 s and up, reaching full day at 3600 s, where the next hour begins again
             // at day.
-            var t = Mathf.InverseLerp(3420f, 3600f, sec);
+            var t = Mathf.InverseLerp(GameClock.NightEndsAt, GameClock.HourSeconds, sec);
 
             if (t < 0.5f)    // night -> morning
             {

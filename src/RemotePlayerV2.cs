@@ -77,9 +77,9 @@ public class RemotePlayerV2 : MonoBehaviour
 
         // Each frame lasts 0.0324 s, so frames 0 to 8 cover about 0.29 s. At 0.1 s into a swing,
         // 0.1 / 0.0324 gives frame 3.
-        int f = (int)((Time.time - attackStart) / 0.0324f);
+        int f = (int)((Time.time - attackStart) / Charset.AttackFrameTime);
         // Reaching frame 9 ends the swing, and the reset makes Attacking false again.
-        if (f >= 9) { attackStart = -1f; return -1; }
+        if (f >= Charset.AttackFrames) { attackStart = -1f; return -1; }
         return f;
     }
 
@@ -104,7 +104,7 @@ public class RemotePlayerV2 : MonoBehaviour
 
     /// <summary>See <see cref="Combat.PlayerDefense"/>: computed from the level the other player's max hp puts them at, scaled by <see cref="Combat.PvpDefenseFactor"/>.</summary>
     public int Defense() => Mathf.RoundToInt(
-        Combat.PlayerDefense(Mathf.Clamp(Mathf.RoundToInt((maxHp - 41) / 7f), 1, 15), 0, 0) * Combat.PvpDefenseFactor);
+        Combat.PlayerDefense(Mathf.Clamp(Mathf.RoundToInt((maxHp - Combat.BaseHp) / 7f), 1, Experience.MaxLevel), 0, 0) * Combat.PvpDefenseFactor);
 
     public string uid;
     public int hp;

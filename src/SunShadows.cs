@@ -171,10 +171,10 @@ public class SunShadows : MonoBehaviour
         float seconds = GameClock.SecondsIntoHour;
         // From 3420 s (minute 57) the time wraps negative, e.g. 3500 becomes -100, which clamps
         // day to 0 so the sun sits at its start side early.
-        if (seconds >= 3420f) seconds -= 3600f;
+        if (seconds >= GameClock.NightEndsAt) seconds -= GameClock.HourSeconds;
         // The crossing spans 2100 s (35 minutes); from there until minute 57, day stays at 1 and
         // the sun holds at the far side.
-        float day = Mathf.Clamp01(seconds / 2100f);
+        float day = Mathf.Clamp01(seconds / GameClock.SunsetEndsAt);
         // arc is 0 at both ends and 1 at mid-crossing (day 0.5), so drop is duskDrop at the edges
         // and noonDrop at the middle.
         float arc = Mathf.Sin(day * Mathf.PI);

@@ -20,7 +20,7 @@ public class DayNightTests
     public void TheTownTurnsToNightAtEightWithItsLampsAndMusic()
     {
         // Entering takes about 3.5 s: the player arrives in the last seconds of the sunset.
-        using var play = At(Math.Floor(Utc / 3600) * 3600 + GameClock.SunsetEndsAt - 6);
+        using var play = At(Math.Floor(Utc / GameClock.HourSeconds) * GameClock.HourSeconds + GameClock.SunsetEndsAt - 6);
         Assert.Contains("| sound waitingroom playing", play.Do("look RebornTitleMusic"));
         play.Enter("alice", "alice123");
         Assert.Equal("", play.Do("look RebornTitleMusic"));
@@ -56,7 +56,7 @@ public class DayNightTests
         {
             GameClock.SetServerTime(t);
             double start = t + GameClock.MinutesUntilRain() * 60;
-            if (!GameClock.IsRaining && start % 3600 < GameClock.DayEndsAt - 200) { t = start; break; }
+            if (!GameClock.IsRaining && start % GameClock.HourSeconds < GameClock.DayEndsAt - 200) { t = start; break; }
             t = Math.Max(start, t) + 600;
         }
         using var play = At(t + 60);
@@ -114,7 +114,7 @@ public class DayNightTests
     public void WindowsAndLampsLightBetweenTheirHoursAcrossMidnight(int second, bool window, bool lamp)
     {
         using var play = new Play();
-        GameClock.SetServerTime(Math.Floor(Utc / 3600) * 3600 + second);
+        GameClock.SetServerTime(Math.Floor(Utc / GameClock.HourSeconds) * GameClock.HourSeconds + second);
         var w = new GameObject("LitWindowRule");
         var glass = w.AddComponent<SpriteRenderer>();
         w.AddComponent<LitWindow>();

@@ -101,7 +101,7 @@ public class CharsetRulesTests
     public void WeaponCellsAndTheAttackPartSwitch()
     {
         Assert.Equal(34, Charset.WeaponAttack("down", 4));
-        Assert.Equal(43, Charset.WeaponWalk("down", 1));
+        Assert.Equal(43, Charset.WeaponWalk("down", Charset.Stand));
         Assert.Equal(Charset.Part("up", 0), Charset.AttackPart("up", 6));
         Assert.Equal(Charset.Part("up", 1), Charset.AttackPart("up", 7));
     }

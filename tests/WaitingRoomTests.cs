@@ -28,11 +28,11 @@ public class WaitingRoomTests
         s = play.Do("screen");
         Assert.Contains("WaitingRoomUI/Right/Text: Rouge\n    1 joueur\n    \n    Aline", s);
         Assert.DoesNotContain("Sans équipe", s);
-        Assert.Equal((int)TeamZone.Side.Red, bob.Sync(-5f, 2f, map: "WaitingRoom", team: 2).players[0].team);
+        Assert.Equal((int)TeamZone.Side.Red, bob.Sync(-5f, 2f, map: "WaitingRoom", team: (int)TeamZone.Side.Blue).players[0].team);
 
         play.Do("hold Down 1", "wait 0.3");
         Assert.Contains("Sans équipe\n    1 joueur\n    \n    Aline", play.Do("screen"));
-        Assert.Equal(0, bob.Sync(-5f, 2f, map: "WaitingRoom", team: 2).players[0].team);
+        Assert.Equal((int)TeamZone.Side.None, bob.Sync(-5f, 2f, map: "WaitingRoom", team: (int)TeamZone.Side.Blue).players[0].team);
     }
 
     [Fact]
