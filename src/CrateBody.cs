@@ -104,8 +104,7 @@ public class CrateBody : MonoBehaviour
             return null;
         }
 
-        int step = Direction(dir);
-        int index = step * Columns + Mathf.Clamp(frame, 0, 2);
+        int index = Direction(dir) * Columns + Mathf.Clamp(frame, 0, 2);
         return index >= 0 && index < art.Length ? art[index] : null;
     }
 

@@ -345,7 +345,7 @@ public class EnemyChase : MonoBehaviour
         if (!Application.isPlaying) return;
 
         // The cells around the body that cannot be walked, in red.
-        Vector2 lift = body != null ? (Vector2)transform.position - (Vector2)body.bounds.center : (Vector2)Vector2.zero;
+        Vector2 lift = body != null ? (Vector2)transform.position - (Vector2)body.bounds.center : Vector2.zero;
         Vector2 feet = (Vector2)transform.position - lift;
         Vector2Int c = EnemyPath.Cell(feet);
         for (int dx = -6; dx <= 6; dx++)
