@@ -515,12 +515,12 @@ public class SunShadows : MonoBehaviour
     /// <summary>
     /// Destroy is deferred and only valid in play mode; outside it DestroyImmediate is needed.
     /// </summary>
-    static void Kill(Object go)
+    static void Kill(Object obj)
     {
         if (Application.isPlaying)
-            Destroy(go);
+            Destroy(obj);
         else
-            DestroyImmediate(go);
+            DestroyImmediate(obj);
     }
 
     void FreeMask()
